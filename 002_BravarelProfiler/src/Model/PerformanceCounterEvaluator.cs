@@ -1,0 +1,146 @@
+using Bravarel.Profiler.Model.Configuration;
+using System.Collections.Concurrent;
+
+namespace Bravarel.Profiler.Model
+{
+    public class PerformanceCounterEvaluator
+    {
+        public const int DefaultQueueDepth = 10;
+
+        public EventAction Action { get; set; } = null!;
+
+        internal ConcurrentQueue<float> _valueQueue = null!;
+        private readonly int _queueDepth = 10;
+
+        /// <summary>
+        /// This divides by the configured depth, not by the number of queued values. With depth 10
+        /// and the three values 3, 6 and 9, Average is 18 / 10 = 1.8.
+        /// </summary>
+        public float Average => _valueQueue!.Count > 0 ? _valueQueue.Aggregate((seed, acc) => acc + seed) / _queueDepth : 0;
+
+        public float Total => _valueQueue!.Count > 0 ? _valueQueue.Aggregate((seed, acc) => acc + seed) : 0f;
+
+        public int Order { get; set; }
+
+        public float? Difference
+        {
+            get
+            {
+                // Needs at least three queued values before it reports anything, even though it
+                // only reads two.
+                if (_valueQueue!.Count <= 2)
+                {
+                    return null;
+                }
+
+                if (!_valueQueue.TryPeek(out float currentValue))
+                {
+                    return null;
+                }
+
+                // TryPeek returns the oldest queued value, so this is the oldest minus the
+                // second-oldest, not the newest change.
+                return currentValue - _valueQueue.Skip(1).FirstOrDefault();
+            }
+        }
+
+        public float? LastValue
+        {
+            get
+            {
+                // TryPeek reads the head, which is the oldest retained value, not the one most
+                // recently set.
+                if (_valueQueue.Count > 0 && _valueQueue.TryPeek(out float currentValue))
+                {
+                    return currentValue;
+                }
+
+                return null;
+            }
+        }
+
+
+        public float? ThresholdValue => Action.ThresholdValueOverride == "Total" ? Total : Average;
+
+
+        /// <summary>
+        /// Starts as null. SetExitCode allows exactly one assignment.
+        /// </summary>
+        public int? ExitCode { get; private set; } = null!;
+        public bool HasErrored => (ExitCode ?? 0) != 0;
+
+
+        public PerformanceCounterEvaluator(EventAction eventAction, int order)
+        {
+            Action = eventAction;
+            _queueDepth = eventAction.QueueDepth ?? DefaultQueueDepth;
+            _valueQueue = new ConcurrentQueue<float>();
+            Order = order;
+        }
+
+        public override bool Equals(object? obj)
+        {
+            var other = obj as PerformanceCounterEvaluator;
+            if (other != null)
+            {
+                return Action.Equals(other.Action);
+            }
+            return false;
+        }
+
+        public override int GetHashCode()
+        {
+            var hash = Action!.GetHashCode();
+            if (LastValue.HasValue)
+            {
+                // The hash uses LastValue while Equals compares only Action, so evaluators that
+                // are equal can hash differently once values arrive.
+                hash *= LastValue.GetHashCode();
+            }
+            return hash;
+        }
+
+        public void SetExitCode(int exitCode)
+        {
+            if (ExitCode != null)
+            {
+                throw new InvalidOperationException(nameof(PerformanceCounterEvaluator));
+            }
+
+            ExitCode = exitCode;
+        }
+        /// <summary>
+        /// Keeps at most _queueDepth values by dropping the oldest after each enqueue. With depth
+        /// 10, the 11th value evicts the first.
+        /// </summary>
+        public void SetCurrentValue(float currentValue)
+        {
+            _valueQueue.Enqueue(currentValue);
+            if (_valueQueue.Count > _queueDepth)
+            {
+                _valueQueue.TryDequeue(out _);
+            }
+        }
+
+        public bool ShouldCollect
+        {
+            get
+            {
+                // The operator must be 1 (greater than), -1 (less than) or 0 (equal). Any other
+                // value throws every time this property is read.
+                switch (Action.ComparisonOperator)
+                {
+                    case 1: return ThresholdValue > Action.Threshold;
+                    case -1: return ThresholdValue < Action.Threshold;
+                    case 0: return ThresholdValue == Action.Threshold;
+                    default: throw new InvalidOperationException("Invalid comparison operator.");
+                }
+            }
+        }
+
+        public override string ToString()
+        {
+            return $"{Action.EventSource}:{Action.DisplayName} Value {ThresholdValue} {Action.Operator} {Action.Threshold}";
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using Bravarel.Profiler.Extensions;
+using Bravarel.Profiler.Model.Configuration;
+using System.Diagnostics.Tracing;
+
+namespace Bravarel.Profiler.Model
+{
+    /// <summary>
+    /// PerformanceCounterEvaluatorList
+    /// </summary>
+    public class PerformanceCounterEvaluatorList
+    {
+        internal readonly Dictionary<string, PerformanceCounterEvaluator> _performanceCounterLookups = null!;
+
+        public PerformanceCounterEvaluatorList(Dictionary<string, PerformanceCounterEvaluator> performanceCounterLookups)
+        {
+            _performanceCounterLookups = performanceCounterLookups;
+        }
+
+        public bool ContainsEventSource(string sourceName)
+        {
+            // The colon matches the "Source:Counter" key format built in TryGetValue below.
+            var keyPrefix = sourceName + ":";
+            var match = _performanceCounterLookups.Any(pce => pce.Key.StartsWith(keyPrefix));
+            return match;
+        }
+
+        public bool TryGetValue(EventAction eventAction, ref PerformanceCounterEvaluator? performanceCounterEvaluator)
+            => _performanceCounterLookups.TryGetValue(eventAction.Key, out performanceCounterEvaluator);
+
+        /// <summary>
+        /// Returns true whenever the payload has a "Name" entry, even if no evaluator matches. In
+        /// that case the evaluator is set to null, so callers must check it.
+        /// </summary>
+        public bool TryGetValue(EventWrittenEventArgs eventWrittenEventArgs, IDictionary<string, object?> eventPayload, out string? counterKey, ref PerformanceCounterEvaluator? performanceCounterEvaluator)
+        {
+            var counterNameFound = eventPayload.TryGetValue("Name", out object? counterNameValue);
+            if (counterNameFound)
+            {
+                // For example, source "System.Runtime" and counter "cpu-usage" give the key
+                // "System.Runtime:cpu-usage".
+                counterKey = $"{eventWrittenEventArgs.EventSource.Name}:{counterNameValue}";
+                _performanceCounterLookups.TryGetValue(counterKey, out performanceCounterEvaluator);
+            }
+            else
+            {
+                counterKey = null;
+                performanceCounterEvaluator = null;
+            }
+
+            return counterNameFound;
+        }
+
+        public CollectionAggregate Aggregate()
+        {
+            // Folds every evaluator whose threshold is currently met into one request. Dump and
+            // Trace are ORed together, and the lowest Order decides TraceFileType.
+            var aggregate = _performanceCounterLookups.Values
+                .Where(pce => pce.ShouldCollect)
+                .Aggregate(new CollectionAggregate(), (result, pce) =>
+                {
+                    result.CollectDump = result.CollectDump || pce.Action.Dump;
+                    result.CollectTrace = result.CollectTrace || pce.Action.Trace;
+
+                    var clrEvents = result.ClrEvents.LeftOuterJoin(pce.Action.ClrEvents);
+                    var providers = result.ClrEvents.LeftOuterJoin(pce.Action.TraceProviders);
+
+                    if (clrEvents != null && clrEvents.Any())
+                    {
+                        result.ClrEvents.AddRange(clrEvents);
+                    }
+
+                    if (providers != null && providers.Any())
+                    {
+                        result.Providers.AddRange(providers);
+                    }
+
+                    // The seed sets TriggerOrder to 0, not null. Since Order values start at 0,
+                    // only a strictly smaller Order replaces it, so TraceFileType is only taken
+                    // from an evaluator with a negative Order.
+                    if (!result.TriggerOrder.HasValue || (result.TriggerOrder.HasValue && result.TriggerOrder.Value > pce.Order))
+                    {
+                        result.TriggerOrder = pce.Order;
+
+                        if (pce.Action.TraceFileType != null)
+                        {
+                            result.TraceFileType = pce.Action.TraceFileType.Value;
+                        }
+                    }
+
+                    if (pce.Action.TraceTriggerType.HasValue)
+                    {
+                        // The first trigger type is assigned and later ones are ORed in, so
+                        // TraceTriggerType is combined as flags.
+                        if (result.TriggerType == 0)
+                        {
+                            result.TriggerType = pce.Action.TraceTriggerType.Value;
+                        }
+                        else
+                        {
+                            result.TriggerType |= pce.Action.TraceTriggerType.Value;
+                        }
+                    }
+                    return result;
+                });
+
+            return aggregate;
+        }
+    }
+}

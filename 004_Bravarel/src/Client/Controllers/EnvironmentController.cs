@@ -1,6 +1,5 @@
 using System;
 using System.Net.Http;
-using Bravarel.Client.Attributes;
 using Bravarel.Client.Exceptions;
 using Bravarel.Client.Factories;
 using Bravarel.Client.Model;
@@ -9,7 +8,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Features;
 using Bravarel.Client.Registration;
-using Bravarel.Data.Constants;
 using Newtonsoft.Json;
 
 namespace Bravarel.Client.Controllers

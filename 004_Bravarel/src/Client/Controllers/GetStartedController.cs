@@ -1,10 +1,8 @@
-using Bravarel.Client.Attributes;
 using Bravarel.Client.Exceptions;
 using Bravarel.Client.Extensions;
 using Bravarel.Client.Factories;
 using Bravarel.Client.Registration;
 using Bravarel.Data.Web.User;
-using Bravarel.Shared;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;

@@ -2,7 +2,6 @@ using Bravarel.Client.Factories;
 using Bravarel.Client.Model;
 using Bravarel.Client.Registration;
 using Bravarel.Data.Web.User;
-using Bravarel.Shared;
 using System;
 using System.Net.Http;
 using Bravarel.Data.Api;

@@ -1,15 +1,12 @@
-using Bravarel.Client.Attributes;
 using Bravarel.Client.Exceptions;
 using Bravarel.Client.Extensions;
 using Bravarel.Client.Factories;
 using Bravarel.Client.Registration;
 using Bravarel.Data.Web.User;
-using Bravarel.Shared;
 using System;
 using System.Net.Http;
 using Microsoft.Extensions.Configuration;
 using Bravarel.Client.Model;
-using Bravarel.Data.Web.Machine;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.AspNetCore.Http;
 using Bravarel.Client.Model.Environments;

@@ -1,19 +1,16 @@
 using Bravarel.Client.Model.Meta;
 using Bravarel.Client.Extensions;
-using Bravarel.Client.Attributes;
 using Bravarel.Client.Model;
 using Bravarel.Client.Exceptions;
 using Bravarel.Client.Factories;
 using Bravarel.Client.Registration;
 using Bravarel.Data.Web.Meta;
 using Bravarel.Data.Web.User;
-using Bravarel.Shared;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Bravarel.Data.Meta;
 using Newtonsoft.Json;
 using EnumModel = Bravarel.Data.Web.Meta.EnumModel;
 

@@ -10,7 +10,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Features;
-using Bravarel.Client.Attributes;
 using Newtonsoft.Json;
 
 namespace Bravarel.Client.Controllers

@@ -1,4 +1,3 @@
-using Bravarel.Client.Attributes;
 using System;
 
 using Bravarel.Client.Model;
@@ -11,7 +10,6 @@ using Microsoft.AspNetCore.Http.Features;
 using Bravarel.Client.Model.Profiler;
 using Bravarel.Data.Web.Profiler;
 using Bravarel.Data.Web.User;
-using Bravarel.Shared;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 

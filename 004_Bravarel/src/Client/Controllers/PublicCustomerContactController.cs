@@ -8,6 +8,7 @@ using Bravarel.Data.Customers;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
+using PublicCustomerContact = Bravarel.Client.Model.Customers.PublicCustomerContact;
 
 namespace Bravarel.Client.Controllers
 {

@@ -17,8 +17,8 @@ namespace Bravarel.Client.Controllers
     public class PublicEnterpriseContactController : ApiController<EnterpriseContact>
     {
         /// <summary>
-        /// Passing nameof(EnterpriseContactController) makes every call target that controller's
-        /// route rather than one derived from this class name. Renaming that class changes the URL.
+        /// Passing "EnterpriseContactController" makes every call target that controller's
+        /// route rather than one derived from this class name.
         /// </summary>
         public PublicEnterpriseContactController(
             IServiceProvider serviceProvider,
@@ -31,7 +31,7 @@ namespace Bravarel.Client.Controllers
                    httpClientFactory,
                    urlFactory,
                    serializerSnapshot,
-                   nameof(EnterpriseContactController))
+                   "EnterpriseContactController")
         { }
 
         /// <summary>

@@ -12,6 +12,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using TraceFile = Bravarel.Client.Model.Trace.TraceFile;
+using TraceEscalation = Bravarel.Client.Model.Trace.TraceEscalation;
 
 namespace Bravarel.Client.Controllers
 {

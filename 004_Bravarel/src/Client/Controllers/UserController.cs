@@ -9,7 +9,7 @@ namespace Bravarel.Client.Controllers
     using System.Net.Http;
     using Bravarel.Client;
     using Newtonsoft.Json.Linq;
-    using static Bravarel.Client.ApiController;
+    using static Bravarel.Client.Controllers.ApiController;
     using Bravarel.Data.User;
     using Bravarel.Client.Model;
     using Bravarel.Client.Model.User;
@@ -18,6 +18,9 @@ namespace Bravarel.Client.Controllers
     using Bravarel.Client.Factories;
     using Microsoft.Extensions.DependencyInjection;
     using Bravarel.Client.Registration;
+    using CreateAnalystModel = Bravarel.Client.Model.User.CreateAnalystModel;
+    using CreateSalesModel = Bravarel.Client.Model.User.CreateSalesModel;
+    using UpdateContactSettingsRequestModel = Bravarel.Client.Model.User.UpdateContactSettingsRequestModel;
 
     public class UserController : ApiController<AnonymousIdentity>
     {

@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Bravarel.Data.Base;
 using Bravarel.Data.Base.Attributes;
-using Bravarel.Data.Base.Enums;
 using Bravarel.Data.Meta;
 
 namespace Bravarel.Data.Customers

@@ -1,4 +1,4 @@
-using Bravarel.Client.Data.Customers;
+using Bravarel.Client.Model.Customers;
 using Bravarel.Client.Model.User;
 
 

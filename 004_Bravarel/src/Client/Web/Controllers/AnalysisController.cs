@@ -40,7 +40,7 @@ public class AnalysisController : Client.Controllers.AnalysisController
     }
 
     public Task<StatisticsContainer<TraceOwnershipChain>> OwnTrace(string traceFileID)
-        => OwnTrace(traceFileID, httpJwtToken);
+        => OwnTrace(httpJwtToken, traceFileID);
 
     /// <summary>
     /// The base overload takes the token first, unlike the others in this class.

@@ -3,7 +3,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Bravarel.Client.Extensions;
 using Bravarel.Client.Factories;
-using Bravarel.Client.Inflight.Services;
 using Bravarel.Client.Model;
 using Bravarel.Client.Registration;
 using Stripe;

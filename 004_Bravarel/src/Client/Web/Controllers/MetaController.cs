@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
-using Bravarel.Client.Application;
 using Bravarel.Client.Factories;
 using Bravarel.Client.Model;
 using Bravarel.Client.Model.Analysis;

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
-using static Bravarel.Client.Controllers.StripeApiController;
 
 namespace Bravarel.Client.Web.Controllers
 {

@@ -10,6 +10,8 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
+using TraceFile = Bravarel.Client.Model.Trace.TraceFile;
+using TraceEscalation = Bravarel.Client.Model.Trace.TraceEscalation;
 
 namespace Bravarel.Client.Web.Controllers
 {

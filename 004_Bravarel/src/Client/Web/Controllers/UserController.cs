@@ -7,14 +7,15 @@ using Bravarel.Client.Model.User;
 using Bravarel.Client.Registration;
 using Bravarel.Data.User;
 using Bravarel.Data.Web.GetStarted;
-using Bravarel.Data.Web.Persistence;
 using Bravarel.Data.Web.User;
 using System;
 using System.Net.Http;
 using System.Security.Claims;
 using Microsoft.AspNetCore.Http;
 
-using Bravarel.Data.Web.Admin.Customers;
+using CreateAnalystModel = Bravarel.Client.Model.User.CreateAnalystModel;
+using CreateSalesModel = Bravarel.Client.Model.User.CreateSalesModel;
+using UpdateContactSettingsRequestModel = Bravarel.Client.Model.User.UpdateContactSettingsRequestModel;
 
 namespace Bravarel.Client.Web.Controllers
 {
@@ -155,7 +156,7 @@ namespace Bravarel.Client.Web.Controllers
             return await List<SalesIdentity>(
                 jwtToken: httpJwtToken,
 
-                action: nameof(ListAnalysts),
+                action: nameof(ListSales),
 
                 queryStringValues: new QueryStringValue[]
 

@@ -83,7 +83,7 @@ public static class DependencyInjectionExtensions
         else
         {
             // used by tests
-            services.AddSingleton(_ => new TestClientFactory(testHttpClient));
+            services.AddSingleton<IHttpClientFactory>(_ => new TestClientFactory(testHttpClient));
         }
 
         // All controllers are singletons, so any per-request data must come from the injected
@@ -99,6 +99,7 @@ public static class DependencyInjectionExtensions
         services.AddSingleton<PublicEnterpriseContactController>();
         services.AddSingleton<EnvironmentController>();
         services.AddSingleton<GetStartedController>();
+        services.AddSingleton<HelpController>();
         services.AddSingleton<LoginController>();
         services.AddSingleton<MachineController>();
         services.AddSingleton<MetaController>();
@@ -108,6 +109,7 @@ public static class DependencyInjectionExtensions
         services.AddSingleton<TracesController>();
         services.AddSingleton<UserController>();
         services.AddSingleton<RoleController>();
+        services.AddSingleton<UserKnowledgeMilestoneController>();
 
         // Stripe Controllers
         services.AddSingleton<CardController>();

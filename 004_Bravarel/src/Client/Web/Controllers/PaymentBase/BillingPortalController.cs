@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Http;
 using Bravarel.Client.Registration;
 using Bravarel.Data.Account;
-using Bravarel.Data.Web.Admin.Customers;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;

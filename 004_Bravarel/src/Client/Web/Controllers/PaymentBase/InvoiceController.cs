@@ -85,7 +85,7 @@ namespace Bravarel.Client.Web.Controllers.PaymentBase
 
             // The collected filters go to ListStripe in the order they were added: the string
             // filters first, then the dates.
-            return this.ListStripe(jwtToken, qsvs.ToArray());
+            return this.ListStripe<Invoice>(jwtToken, qsvs.ToArray());
         }
 
         public async Task<Invoice> Create(Invoice model, string jwtToken)

@@ -2,7 +2,6 @@ using Bravarel.Client.Controllers;
 using Bravarel.Client.Factories;
 using Bravarel.Client.Registration;
 using Stripe;
-using Bravarel.Data.Web.Extensions;
 using Bravarel.Data.Web.Payment;
 using System.Collections.Generic;
 using System;

@@ -1,0 +1,18 @@
+using System.ComponentModel.DataAnnotations.Schema;
+using Bravarel.Data.Base;
+using Bravarel.Data.Base.Attributes;
+
+namespace Bravarel.Data.Meta
+{
+    /// <summary>
+    /// Reference entry for the milestones a user reaches while learning the product.
+    /// </summary>
+    public class KnowledgeMilestone : IInt16EntityID, IEntityName
+    {
+        [JsonEncrypt]
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public short? ID { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Bravarel.Data.Web.User
+{
+    /// <summary>
+    /// What every login reply carries; a failed login returns only this.
+    /// </summary>
+    public class LoginResponseModelBase
+    {
+        public LoginStatus Status { get; set; }
+    }
+}

@@ -29,6 +29,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Timers;
+using TraceFile = Bravarel.Client.Model.Trace.TraceFile;
 
 namespace Bravarel.Profiler
 {
@@ -74,7 +75,7 @@ namespace Bravarel.Profiler
         public static string MachineName => Environment.MachineName;
         private static string ExecutableName => Path.GetFileName(Assembly.GetEntryAssembly().Location);
         private bool _loggedIn => !string.IsNullOrWhiteSpace(_apiAccessToken);
-        public static readonly ProfilerCounters Counters;
+        public static readonly ProfilerCounters Counters = new ProfilerCounters();
         private bool _authError = false;
         private bool _disposed;
         /// <summary>
@@ -556,8 +557,6 @@ namespace Bravarel.Profiler
                                 Bravarel.Client.Model.Trace.BlobContainer blobContainer = dumpTraceFile.Entity.BlobContainer;
                                 BlobContainerClient containerClient = new BlobContainerClient(new Uri(blobContainer.BlobConnectionString));
                                 BlobClient blobClient = containerClient.GetBlobClient(blobContainer.ContainerName);
-                                // The access tier is set on the blob client before the upload.
-                                await blobClient.SetAccessTierAsync(AccessTier.Cold);
 
                                 DateTime startWrite = DateTime.Now;
                                 using (FileStream readFileStream = new FileStream(dumpFileName, FileMode.Open))
@@ -566,6 +565,8 @@ namespace Bravarel.Profiler
                                     readFileStream.Flush();
                                     readFileStream.Close();
                                 }
+                                // The access tier is set once the upload has created the blob.
+                                await blobClient.SetAccessTierAsync(AccessTier.Cold);
 
                                 // Tag values are passed through tagCleaner, so anything other than
                                 // letters, digits, spaces and hyphens is removed. For example,

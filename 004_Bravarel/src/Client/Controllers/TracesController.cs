@@ -95,11 +95,10 @@ namespace Bravarel.Client.Controllers
                 string traceID,
                 TraceFileStatus traceFileStatus)
         {
-            // The action name passed here is nameof(DownloadQueue), which is "DownloadQueue". Both
-            // the ID and the status travel in the query string. traceID.ToString() throws on a
+            // Both the ID and the status travel in the query string. traceID.ToString() throws on a
             // null traceID.
             StatisticsContainer<TraceFile> container = await base.GetResponseS<TraceFile>(
-                nameof(DownloadQueue),
+                nameof(UpdateTraceStatus),
                 jwtToken,
                 QueryStringValue.Create("traceID", traceID.ToString()),
                 new QueryStringValue() { Name = "traceFileStatus", Value = traceFileStatus.ToString() });

@@ -45,7 +45,7 @@ namespace Bravarel.Client.Web.Controllers
         /// </summary>
         /// <param name="customerId">The customer id.</param>
         /// <param name="created">The creation date.</param>
-        public Task<List<Stripe.PaymentIntent>> List(string customerId = null, DateTime? created = null) => List(customerId, created);
+        public Task<List<Stripe.PaymentIntent>> List(string customerId = null, DateTime? created = null) => ListStripe<Stripe.PaymentIntent>(httpJwtToken, QueryStringValue.Create("customer", customerId), QueryStringValue.Create("created", created));
 
         /// <summary>
         /// Creates a payment intent.

@@ -31,7 +31,7 @@ namespace Bravarel.Client.Web.Controllers
             this._httpContextAccessor = httpContextAccessor;
         }
 
-        public Task<Plan> Get(string id) => base.Get(this.httpJwtToken);
+        public Task<Plan> Get(string id) => base.Get(this.httpJwtToken, id);
 
         public Task<List<Plan>> List() => base.List(this.httpJwtToken);
 

@@ -1,0 +1,34 @@
+using Newtonsoft.Json.Linq;
+
+namespace Bravarel.ApiStandIn;
+
+/// <summary>
+/// The reference lists (Meta), read from the "meta" rows of ReferenceData.json, and the list of
+/// the endpoints this server serves.
+/// </summary>
+public static class MetaRoutes
+{
+    private static readonly string[] Lists =
+    {
+        "ContactHelp", "AnalystLevel", "ContactStatus", "Timezones", "DeveloperCount", "State",
+        "Frequency", "ContactMethod", "KnowledgeMilestone", "Periodicity", "Reproducibility",
+    };
+
+    /// <summary>
+    /// Serves List{name} for each reference list; the client asks for them without a token.
+    /// </summary>
+    public static void Map(Routes routes)
+    {
+        foreach (string list in Lists)
+        {
+            routes.Add("Meta", "List" + list, "GET", call => call.State.Reference["meta"][list] ?? throw ApiException.NotFound($"Reference list '{list}'"), anonymous: true);
+        }
+        routes.Add("Meta", "ListEndpoints", "GET", call => new JArray(routes.All.OrderBy(r => r.Controller).ThenBy(r => r.Action).Select(r => new JObject
+        {
+            ["displayName"] = $"{r.Controller}.{r.Action}",
+            ["route"] = $"/{r.Controller}/{r.Action}",
+            ["httpMethods"] = new JArray(r.Methods),
+            ["anonymous"] = r.Anonymous,
+        })), anonymous: true);
+    }
+}

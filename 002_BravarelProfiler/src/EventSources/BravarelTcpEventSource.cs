@@ -38,7 +38,7 @@ namespace Bravarel.Profiler.EventSources
             // The 1000 ms interval means a full snapshot, including reverse DNS lookups, runs
             // every second while a listener is enabled.
             _timer = new Timer(1000);
-            _timer.Elapsed += (object? s, ElapsedEventArgs e) =>
+            _timer.Elapsed += [NonEvent] (object? s, ElapsedEventArgs e) =>
             {
                 try
                 {

@@ -18,9 +18,9 @@ public static class CustomerRoutes
         routes.Add("Customer", "Balance", "GET", call => Json.Get(call.State.Customers.Get(call.CustomerID, "Customer"), "balance")?.ToObject<decimal?>() ?? 0m);
 
         Crud.Map(routes, "CustomerContact", "Get,List,Create,Update");
-        // HelpController sends its GetAllHelp under the CustomerContact controller: every kind of
-        // help a contact can ask for.
-        routes.Add("CustomerContact", "GetAll", "GET", call => call.State.Reference["meta"]["ContactHelp"]);
+        // HelpController sends its GetAllHelp under the CustomerContact controller and reads one
+        // ContactHelp: the help that the newest contact of the caller's customer asks for.
+        routes.Add("CustomerContact", "GetAll", "GET", ContactHelp);
         Crud.Map(routes, "PublicCustomerContact", "Get,List,Create,Update");
         Crud.Map(routes, "EnterpriseContact", "Get,Create,Update");
         Crud.Map(routes, "ProblemDescription", "Get,Create,Delete");
@@ -49,6 +49,19 @@ public static class CustomerRoutes
     /// </summary>
     private static List<JObject> Customers(Call call) =>
         call.State.Customers.Where(c => !call.QueryBool("filteredByCustomerID", false) || State.SameId(Json.Text(c, "id"), call.CustomerID));
+
+    /// <summary>
+    /// The ContactHelp reference row that the newest contact of the caller's customer names by
+    /// its helpID; 404 when the customer has no contact.
+    /// </summary>
+    private static object ContactHelp(Call call)
+    {
+        var contact = call.State.Store("CustomerContact").Where(c => State.SameId(Json.Text(c, "customerID"), call.CustomerID)).LastOrDefault()
+            ?? throw ApiException.NotFound("CustomerContact of the caller's customer");
+        string helpID = Json.Text(contact, "helpID");
+        return call.State.Reference["meta"]["ContactHelp"].FirstOrDefault(h => State.SameId(Json.Text((JObject)h, "id"), helpID))
+            ?? throw ApiException.NotFound($"ContactHelp '{helpID}'");
+    }
 
     /// <summary>
     /// Stores a new customer from the body, with a zero balance unless the body gives one.

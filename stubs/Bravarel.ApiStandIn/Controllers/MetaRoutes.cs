@@ -3,8 +3,8 @@ using Newtonsoft.Json.Linq;
 namespace Bravarel.ApiStandIn;
 
 /// <summary>
-/// The reference lists (Meta), read from the "meta" rows of ReferenceData.json, and the list of
-/// the endpoints this server serves.
+/// The reference lists (Meta), read from the "meta" rows of ReferenceData.json, and the
+/// endpoints this server serves, grouped by their HTTP methods.
 /// </summary>
 public static class MetaRoutes
 {
@@ -16,6 +16,8 @@ public static class MetaRoutes
 
     /// <summary>
     /// Serves List{name} for each reference list; the client asks for them without a token.
+    /// ListEndpoints answers one group: its key the methods (GET) and its elements the endpoints
+    /// that answer GET alone.
     /// </summary>
     public static void Map(Routes routes)
     {
@@ -23,12 +25,14 @@ public static class MetaRoutes
         {
             routes.Add("Meta", "List" + list, "GET", call => call.State.Reference["meta"][list] ?? throw ApiException.NotFound($"Reference list '{list}'"), anonymous: true);
         }
-        routes.Add("Meta", "ListEndpoints", "GET", call => new JArray(routes.All.OrderBy(r => r.Controller).ThenBy(r => r.Action).Select(r => new JObject
+        routes.Add("Meta", "ListEndpoints", "GET", call => new JObject
         {
-            ["displayName"] = $"{r.Controller}.{r.Action}",
-            ["route"] = $"/{r.Controller}/{r.Action}",
-            ["httpMethods"] = new JArray(r.Methods),
-            ["anonymous"] = r.Anonymous,
-        })), anonymous: true);
+            ["key"] = new JObject { ["httpMethods"] = new JArray("GET"), ["acceptCorsPreflight"] = false },
+            ["elements"] = new JArray(routes.All.Where(r => r.Methods.SequenceEqual(new[] { "GET" })).OrderBy(r => r.Controller).ThenBy(r => r.Action).Select(r => new JObject
+            {
+                ["displayName"] = $"{r.Controller}.{r.Action}",
+                ["route"] = $"/{r.Controller}/{r.Action}",
+            })),
+        }, anonymous: true);
     }
 }

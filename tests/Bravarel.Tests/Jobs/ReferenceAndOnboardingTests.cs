@@ -4,7 +4,7 @@ using Bravarel.Data.Web.GetStarted;
 namespace Bravarel.Tests.Jobs;
 
 /// <summary>
-/// Job 10 (the Meta reference lists) and job 11 (onboarding through GetStarted).
+/// Job 10 (the Meta reference lists and the endpoints grouped by HTTP method) and job 11 (onboarding through GetStarted).
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class ReferenceAndOnboardingTests(StandInFixture f)
@@ -32,6 +32,10 @@ public class ReferenceAndOnboardingTests(StandInFixture f)
         Assert.Equal("CA", (await meta.ListState()).Entity[0].Abbreviation);
         Assert.Equal("Collected a first trace", (await meta.ListKnowledgeMilestone()).Entity[1].Name);
         Assert.Equal("Rarely", (await meta.ListReproducibility()).Entity[2].Name);
+        var endpoints = (await meta.ListEndpoints()).Entity;
+        Assert.Equal(new[] { "GET" }, endpoints.Key.HttpMethods);
+        Assert.Contains(endpoints, e => e.DisplayName == "Meta.ListEndpoints" && e.Route == "/Meta/ListEndpoints");
+        Assert.Contains(endpoints, e => e.Route == "/Customer/Get");
     }
 
     [Fact]

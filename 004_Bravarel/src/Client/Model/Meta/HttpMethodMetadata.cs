@@ -7,6 +7,11 @@ namespace Bravarel.Client.Model.Meta
     /// </summary>
     public class HttpMethodMetadata
     {
+        public HttpMethodMetadata(IReadOnlyList<string> httpMethods)
+        {
+            HttpMethods = httpMethods;
+        }
+
         /// <summary>
         /// Gets a value indicating whether CORS preflight requests are accepted.
         /// </summary>

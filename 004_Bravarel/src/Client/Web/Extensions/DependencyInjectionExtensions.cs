@@ -1,5 +1,6 @@
 using System;
 using System.Net.Http;
+using Bravarel.Client.Extensions;
 using Bravarel.Client.Factories;
 using Bravarel.Client.Registration;
 using Bravarel.Client.Web.Controllers;
@@ -52,10 +53,12 @@ public static class DependencyInjectionExtensions
         {
             ContractResolver = new CamelCasePropertyNamesContractResolver(),
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            Converters = { new GroupingConverter() },
         };
 
         // Every name passed to this delegate gets the same settings instance: camelCase property
-        // names, with reference loops ignored instead of throwing.
+        // names, reference loops ignored instead of throwing, and groupings read from key and
+        // elements.
         services.AddSingleton<Func<string, JsonSerializerSettings>>(_ => _ => clientJsonSerializerSettings);
 
         if (testHttpClient == null)

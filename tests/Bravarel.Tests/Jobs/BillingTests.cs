@@ -14,7 +14,8 @@ public class BillingTests(StandInFixture f)
     public async Task Stripe_entities_pass_through_and_nothing_reads_as_paid()
     {
         var stripe = f.Api.Stripe;
-        f.Use(await f.Login(StandInFixture.Uma, StandInFixture.UmaPassword));
+        string token = await f.Login(StandInFixture.Uma, StandInFixture.UmaPassword);
+        f.Use(token);
         string customer = StandInFixture.Unique("cus");
 
         var product = await stripe.Product.Create(new Product { Name = StandInFixture.Unique("Seats"), Active = true });
@@ -52,6 +53,7 @@ public class BillingTests(StandInFixture f)
         await stripe.PaymentMethod.Update(method);
         Assert.Equal(customer, (await stripe.PaymentMethod.Attach(method.Id, new PaymentMethodAttachOptions { Customer = customer })).CustomerId);
         Assert.Single(await stripe.PaymentMethod.List(customer, "card"));
+        Assert.Contains(await stripe.PaymentMethod.List(), m => m.Id == method.Id);
         Assert.Null((await stripe.PaymentMethod.Detach(method.Id)).CustomerId);
         Assert.Equal("1", (await stripe.PaymentMethod.Get(method.Id)).Metadata["seat"]);
 
@@ -60,7 +62,8 @@ public class BillingTests(StandInFixture f)
         await stripe.Payment.Update(intent);
         var gotIntent = await stripe.Payment.Get(intent.Id);
         Assert.Equal(("One seat", "requires_payment_method"), (gotIntent.Description, gotIntent.Status));
-        Assert.Single(await stripe.Payment.List(customer));
+        Assert.Single(await stripe.Payment.List(customer, DateTime.UtcNow.AddHours(-1)));
+        Assert.Empty(await stripe.Payment.List(customer, DateTime.UtcNow.AddHours(1)));
         Assert.Equal("canceled", (await stripe.Payment.Cancel(intent.Id, "abandoned")).Status);
 
         var invoice = await stripe.Invoice.Create(new Invoice { CustomerId = customer, AmountDue = 1500, Currency = "usd" });
@@ -68,18 +71,23 @@ public class BillingTests(StandInFixture f)
         await stripe.Invoice.Update(invoice);
         var gotInvoice = await stripe.Invoice.Get(invoice.Id);
         Assert.Equal(("March", "open", 1500L), (gotInvoice.Description, gotInvoice.Status, gotInvoice.AmountRemaining));
+        Assert.True(gotInvoice.Created > DateTime.UtcNow.AddHours(-1));
         Assert.Contains(await stripe.Invoice.List(), i => i.Id == invoice.Id);
         await stripe.Invoice.Delete(invoice.Id, "duplicate");
         Assert.DoesNotContain(await stripe.Invoice.List(), i => i.Id == invoice.Id);
+        var draft = await stripe.Invoice.Create(new Invoice { CustomerId = customer, AmountDue = 1500, Currency = "usd", Status = "draft" });
+        Assert.Equal(draft.Id, (await stripe.Invoice.Upcoming(token, customer, null)).Id);
 
         var subscription = await stripe.Subscription.Create(new Subscription
         {
             CustomerId = customer,
-            Items = new StripeList<SubscriptionItem> { Data = new List<SubscriptionItem> { new SubscriptionItem { Price = price, Quantity = 2 } } },
+            Items = new StripeList<SubscriptionItem> { Data = new List<SubscriptionItem> { new SubscriptionItem { Price = price, Plan = plan, Quantity = 2 } } },
         });
         var change = new SubscriptionChangeRequestModel { SubscriptionID = subscription.Id, PriceID = "price_standin000000000000002" };
         Assert.Equal("incomplete", (await stripe.Subscription.Get(subscription.Id)).Status);
         Assert.Single(await stripe.Subscription.List(customer: customer));
+        Assert.Equal(subscription.Id, Assert.Single(await stripe.Subscription.List(plan: plan.Id)).Id);
+        Assert.Empty(await stripe.Subscription.List(customer: customer, plan: "plan_none"));
         Assert.Equal(3000, (await stripe.Calculation.Calculate(subscription.Id)).Item2.AmountTotal);
         var due = (await stripe.Subscription.CalculateChanges(change)).Entity;
         Assert.Equal((98000L, "usd"), (due.AmountDue, due.Currency));

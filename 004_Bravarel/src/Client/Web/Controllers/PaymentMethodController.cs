@@ -38,7 +38,7 @@ namespace Bravarel.Client.Web.Controllers
         /// Gets a list of payment methods.
         /// </summary>
         /// <returns>The payment methods.</returns>
-        public Task<List<Stripe.PaymentMethod>> List() => List(httpJwtToken);
+        public Task<List<Stripe.PaymentMethod>> List() => base.List(httpJwtToken);
 
         /// <summary>
         /// Gets a list of payment methods.

@@ -112,7 +112,7 @@ namespace Bravarel.Client.Web.Controllers.PaymentBase
         }
         public async Task<Invoice> Upcoming(string jwtToken, string id, string reason)
         {
-            var (response, entity) = await Send<Invoice>(HttpMethod.Delete, "Delete", reason, jwtToken, QueryStringValue.Create("id", id));
+            var (response, entity) = await Send<Invoice>(HttpMethod.Get, nameof(Upcoming), null, jwtToken, QueryStringValue.Create("id", id));
             return entity;
         }
     }

@@ -35,9 +35,9 @@ namespace Bravarel.Client.Web.Controllers.PaymentBase
         /// </summary>
         public Task<List<Subscription>> List(string jwtToken, string collectionMethod = "", string customer = "", string plan = "", string price = "", string status = "", string testClock = "")
         {
-            // The plan parameter is accepted but never added to the query.
             return base.ListStripe<Subscription>(jwtToken, QueryStringValue.Create(nameof(collectionMethod), collectionMethod),
                 QueryStringValue.Create(nameof(customer), customer),
+                QueryStringValue.Create(nameof(plan), plan),
                 QueryStringValue.Create(nameof(price), price),
                  QueryStringValue.Create(nameof(status), status),
                 QueryStringValue.Create(nameof(testClock), testClock));

@@ -1,5 +1,6 @@
 // Example ASP.NET Core host for the Web client library: it registers the client with
 // AddPerformanceClient and forwards each caller's bearer token to the API through ApiClient.
+using Bravarel.Client.Exceptions;
 using Bravarel.Client.Model.Environments;
 using Bravarel.Client.Web;
 using Bravarel.Client.Web.Extensions;
@@ -11,6 +12,21 @@ builder.Services.AddHttpContextAccessor();
 builder.Services.AddPerformanceClient(builder.Configuration);
 
 var app = builder.Build();
+
+// Answers what the client reported: 401 when the API refused the caller's token, 404 when it
+// knows no such record.
+app.Use(async (context, next) =>
+{
+    try
+    {
+        await next(context);
+    }
+    catch (Exception e) when (e is UnauthorizedUrlAccessException or NotFoundException)
+    {
+        context.Response.StatusCode = e is NotFoundException ? StatusCodes.Status404NotFound : StatusCodes.Status401Unauthorized;
+        await context.Response.WriteAsync(e.Message);
+    }
+});
 
 // Signs in with a user name and password and answers the API's login result with its token.
 app.MapPost("/login", async (LoginRequestModel login, ApiClient api) => Results.Ok(await api.Login.Login(login)));

@@ -35,7 +35,7 @@ namespace Bravarel.Profiler.Model
             SetState = setState;
         }
         /// <summary>
-        /// Valid transitions: Started can be entered from any state; Checking from Waiting, Started
+        /// Valid transitions: Started and Stopped can be entered from any state; Checking from Waiting, Started
         /// or Collecting; Collecting only from Checking; Writing only from Collecting; and Waiting
         /// from Checking, Collecting or Writing. A rejected change is logged and returns false
         /// without changing the state.
@@ -64,6 +64,7 @@ namespace Bravarel.Profiler.Model
                             || currentState == ProfilerState.Writing;
                     break;
                 case ProfilerState.Started:
+                case ProfilerState.Stopped:
                     result = true;
                     break;
             }

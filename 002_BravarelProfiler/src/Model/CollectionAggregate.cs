@@ -19,7 +19,7 @@ namespace Bravarel.Profiler.Model
             Providers = new List<string>();
             ClrEvents = new List<string>();
             TriggerType = 0;
-            TriggerOrder = 0;
+            TriggerOrder = null;
             LastTriggerValue = 0m;
         }
 

@@ -53,7 +53,8 @@ namespace Bravarel.Profiler.Model
         public CollectionAggregate Aggregate()
         {
             // Folds every evaluator whose threshold is currently met into one request. Dump and
-            // Trace are ORed together, and the lowest Order decides TraceFileType.
+            // Trace are ORed together, each rule adds the providers and CLR events not held yet,
+            // and the lowest Order decides TraceFileType and LastTriggerValue.
             var aggregate = _performanceCounterLookups.Values
                 .Where(pce => pce.ShouldCollect)
                 .Aggregate(new CollectionAggregate(), (result, pce) =>
@@ -61,8 +62,8 @@ namespace Bravarel.Profiler.Model
                     result.CollectDump = result.CollectDump || pce.Action.Dump;
                     result.CollectTrace = result.CollectTrace || pce.Action.Trace;
 
-                    var clrEvents = result.ClrEvents.LeftOuterJoin(pce.Action.ClrEvents);
-                    var providers = result.ClrEvents.LeftOuterJoin(pce.Action.TraceProviders);
+                    var clrEvents = pce.Action.ClrEvents?.Except(result.ClrEvents).ToList();
+                    var providers = pce.Action.TraceProviders?.Except(result.Providers).ToList();
 
                     if (clrEvents != null && clrEvents.Any())
                     {
@@ -74,12 +75,10 @@ namespace Bravarel.Profiler.Model
                         result.Providers.AddRange(providers);
                     }
 
-                    // The seed sets TriggerOrder to 0, not null. Since Order values start at 0,
-                    // only a strictly smaller Order replaces it, so TraceFileType is only taken
-                    // from an evaluator with a negative Order.
                     if (!result.TriggerOrder.HasValue || (result.TriggerOrder.HasValue && result.TriggerOrder.Value > pce.Order))
                     {
                         result.TriggerOrder = pce.Order;
+                        result.LastTriggerValue = (decimal)(pce.ThresholdValue ?? 0f);
 
                         if (pce.Action.TraceFileType != null)
                         {

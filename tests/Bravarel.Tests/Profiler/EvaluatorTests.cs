@@ -56,16 +56,21 @@ public class EvaluatorTests
     }
 
     [Fact]
-    public void Aggregate_ors_dump_trace_and_trigger_flags_of_the_rules_that_hold()
+    public void Aggregate_ors_dump_trace_trigger_flags_providers_and_clr_events_of_the_rules_that_hold()
     {
         var traceRule = Evaluator("trace", ">", 1, values: [50]);
         traceRule.Action.Trace = true;
         traceRule.Action.TraceTriggerType = (TraceTriggerType)2;
+        traceRule.Action.TraceProviders = ["Microsoft-Windows-DotNETRuntime", "System.Net.Http"];
+        traceRule.Action.ClrEvents = ["gc"];
         var triggerRule = Evaluator("trigger", ">", 1, values: [50]);
         triggerRule.Action.TraceTriggerType = (TraceTriggerType)4;
+        triggerRule.Action.TraceProviders = ["System.Net.Http", "System.Net.Sockets"];
+        triggerRule.Action.ClrEvents = ["gc", "exception"];
         var idleRule = Evaluator("idle", ">", 100, values: [50]);
         idleRule.Action.Dump = true;
         idleRule.Action.TraceTriggerType = (TraceTriggerType)8;
+        idleRule.Action.TraceProviders = ["Idle"];
         var list = new PerformanceCounterEvaluatorList(new[] { traceRule, triggerRule, idleRule }.ToDictionary(e => e.Action.Key));
 
         var aggregate = list.Aggregate();
@@ -73,19 +78,19 @@ public class EvaluatorTests
         Assert.False(aggregate.CollectDump);
         Assert.True(aggregate.CollectTrace);
         Assert.Equal((TraceTriggerType)6, aggregate.TriggerType);
+        Assert.Equal(new[] { "Microsoft-Windows-DotNETRuntime", "System.Net.Http", "System.Net.Sockets" }, aggregate.Providers.Order());
+        Assert.Equal(new[] { "exception", "gc" }, aggregate.ClrEvents.Order());
     }
 
-    // The seed holds TriggerOrder 0, so only negative orders compete here (see the report on
-    // CollectionAggregate's seed).
     [Fact]
-    public void Aggregate_takes_the_trace_file_type_of_the_lowest_order_that_holds()
+    public void Aggregate_takes_the_trace_file_type_and_value_of_the_lowest_order_that_holds()
     {
         var rules = new[]
         {
-            Evaluator("a", ">", 1, order: -1, values: [50]),
-            Evaluator("b", ">", 1, order: -3, values: [50]),
-            Evaluator("c", ">", 1, order: -2, values: [50]),
-            Evaluator("idle", ">", 100, order: -4, values: [50]),
+            Evaluator("a", ">", 1, order: 2, values: [50]),
+            Evaluator("b", ">", 1, order: 0, depth: 1, values: [70]),
+            Evaluator("c", ">", 1, order: 1, values: [50]),
+            Evaluator("idle", ">", 100, order: -1, values: [50]),
         };
         rules[0].Action.TraceFileType = TraceFileType.Chromium;
         rules[1].Action.TraceFileType = TraceFileType.netperf;
@@ -94,7 +99,8 @@ public class EvaluatorTests
 
         var aggregate = new PerformanceCounterEvaluatorList(rules.ToDictionary(e => e.Action.Key)).Aggregate();
 
-        Assert.Equal(-3, aggregate.TriggerOrder);
+        Assert.Equal(0, aggregate.TriggerOrder);
         Assert.Equal(TraceFileType.netperf, aggregate.TraceFileType);
+        Assert.Equal(70m, aggregate.LastTriggerValue);
     }
 }

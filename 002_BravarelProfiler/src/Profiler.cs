@@ -344,9 +344,9 @@ namespace Bravarel.Profiler
 
         private async Task collectCounterData(CollectionAggregate collectionAggregate, Guid profilerID, string environment, string[] commonProviders)
         {
-            // This is the time in milliseconds since the last dump. It is 0 when no dump time has
-            // been recorded.
-            double dumpWait = this._lastDumpCollectionTime == null ? 0 : DateTime.UtcNow.Subtract(this._lastDumpCollectionTime.Value).TotalMilliseconds;
+            // This is the time in milliseconds since the last dump. With no dump time recorded,
+            // the full wait is assumed, so the dump gate below passes.
+            double dumpWait = this._lastDumpCollectionTime == null ? this._dumpWaitMs : DateTime.UtcNow.Subtract(this._lastDumpCollectionTime.Value).TotalMilliseconds;
             double traceWait = 0;
 
             int triggerInt = Convert.ToInt32(collectionAggregate.TriggerType);
@@ -536,6 +536,7 @@ namespace Bravarel.Profiler
                         // dumpException rather than blobException.
                         await dumpTask;
                         DateTime endDumpCollection = DateTime.UtcNow;
+                        this._lastDumpCollectionTime = endDumpCollection;
                         double collectionTimeMs = endDumpCollection.Subtract(startDumpCollection.Value).TotalMilliseconds;
 
                         Counters.SetCollectionTimeMs(collectionTimeMs);
@@ -631,6 +632,20 @@ namespace Bravarel.Profiler
                             this._logger.LogError(endUploadException, "Error ending dump.");
                             Counters.AddErrors(1);
                         }
+
+                        // The local dump file is removed once its outcome has been reported. A
+                        // failed delete is logged and does not stop the rest.
+                        if (File.Exists(dumpFileName))
+                        {
+                            try
+                            {
+                                File.Delete(dumpFileName);
+                            }
+                            catch (Exception e)
+                            {
+                                this._logger.LogError(e, "Error deleting dump file.");
+                            }
+                        }
                     }
                 }
 
@@ -645,6 +660,9 @@ namespace Bravarel.Profiler
 
                         if (success)
                         {
+                            Counters.SetTraceBytes(new FileInfo(traceFileName).Length);
+                            Counters.AddTraceCollectionCount(1);
+
                             try
                             {
                                 // The trace file gets a shorter wait than the dump: 30 tries at
@@ -735,21 +753,8 @@ namespace Bravarel.Profiler
                             Counters.AddErrors(1);
                         }
 
-                        // Local capture files are removed after the trace outcome has been
-                        // reported. A failed delete is logged and does not stop the rest of the
-                        // cleanup.
-                        if (File.Exists(dumpFileName))
-                        {
-                            try
-                            {
-                                File.Delete(dumpFileName);
-                            }
-                            catch (Exception e)
-                            {
-                                this._logger.LogError(e, "Error deleting dump file.");
-                            }
-                        }
-
+                        // The local trace file is removed once its outcome has been reported. A
+                        // failed delete is logged and does not stop the rest.
                         if (File.Exists(traceFileName))
                         {
                             try

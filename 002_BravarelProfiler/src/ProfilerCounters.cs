@@ -13,6 +13,8 @@ namespace Bravarel.Profiler
         private long _errorCount;
         private long _dumpCollectionCount;
         private long _dumpBytes;
+        private long _traceCollectionCount;
+        private long _traceBytes;
         private double _collectionTimeMs;
         private double _traceCollectionTimeMs;
         private double _traceWriteTimeMs;
@@ -39,15 +41,15 @@ namespace Bravarel.Profiler
         public double TraceCollectionTimeMs => Volatile.Read(ref _traceCollectionTimeMs);
 
         /// <summary>
-        /// Gets the duration, in ms, of the last dump collection. No member records it, so it
-        /// stays 0.
+        /// Gets the duration, in ms, of the last dump collection: the collection time that the
+        /// dump collection records through <see cref="SetCollectionTimeMs"/>.
         /// </summary>
-        public double DumpCollectionTimeMs { get; }
+        public double DumpCollectionTimeMs => CollectionTime;
 
         /// <summary>
-        /// Gets the total number of traces collected. No member adds to it, so it stays 0.
+        /// Gets the total number of traces collected since the process began.
         /// </summary>
-        public double TraceCollectionCount { get; }
+        public double TraceCollectionCount => Interlocked.Read(ref _traceCollectionCount);
 
         /// <summary>
         /// Gets the total number of dumps collected since the process began.
@@ -55,9 +57,9 @@ namespace Bravarel.Profiler
         public double DumpCollectionCount => Interlocked.Read(ref _dumpCollectionCount);
 
         /// <summary>
-        /// Gets the size, in MB, of the last trace. No member records it, so it stays 0.
+        /// Gets the size, in MB, of the last trace recorded by <see cref="SetTraceBytes"/>.
         /// </summary>
-        public double TraceSize { get; }
+        public double TraceSize => Interlocked.Read(ref _traceBytes) / BytesPerMegabyte;
 
         /// <summary>
         /// Gets the size, in MB, of the last dump recorded by <see cref="SetDumpBytes"/>.
@@ -93,6 +95,12 @@ namespace Bravarel.Profiler
         public void AddDumpCollectionCount(int count) => Interlocked.Add(ref _dumpCollectionCount, count);
 
         /// <summary>
+        /// Adds to the number of traces collected.
+        /// </summary>
+        /// <param name="count">The number of traces to add.</param>
+        public void AddTraceCollectionCount(int count) => Interlocked.Add(ref _traceCollectionCount, count);
+
+        /// <summary>
         /// Records the duration of the last collection.
         /// </summary>
         /// <param name="ms">The duration in milliseconds.</param>
@@ -121,5 +129,11 @@ namespace Bravarel.Profiler
         /// </summary>
         /// <param name="bytes">The dump size in bytes.</param>
         public void SetDumpBytes(long bytes) => Interlocked.Exchange(ref _dumpBytes, bytes);
+
+        /// <summary>
+        /// Records the size of the last trace; <see cref="TraceSize"/> reports it in MB.
+        /// </summary>
+        /// <param name="bytes">The trace archive size in bytes.</param>
+        public void SetTraceBytes(long bytes) => Interlocked.Exchange(ref _traceBytes, bytes);
     }
 }

@@ -35,7 +35,7 @@ public class ProfilerClientTests(StandInFixture f)
         var ended = (await client.Profiler.EndUpload(new EndTraceRequest { TraceID = started.ID }, token)).Entity;
 
         Assert.Equal("Contoso", login.CustomerName);
-        Assert.Equal((true, 15, 0, 60), (configuration.IsEnabled, configuration.ConfigurationRefreshMins, configuration.DumpWaitMins, configuration.TraceWaitMins));
+        Assert.Equal((true, 15, 720, 60), (configuration.IsEnabled, configuration.ConfigurationRefreshMins, configuration.DumpWaitMins, configuration.TraceWaitMins));
         Assert.Equal((key.ID, key.Secret, profiler.ID), (bootstrap.KeyID, bootstrap.Secret, bootstrap.ProfilerID.ToString()));
         Assert.Equal((TraceFileStatus.Uploading, "web-01", "Contoso"), (started.Status, started.Machine.Name, started.Customer.Name));
         Assert.NotNull(started.BlobContainer.BlobConnectionString);

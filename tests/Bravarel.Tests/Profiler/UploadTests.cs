@@ -25,21 +25,25 @@ public class UploadTests
     public UploadTests(StandInFixture standIn) => _standIn = standIn;
 
     [Fact]
-    public async Task A_dump_rule_that_holds_uploads_a_tagged_dump_and_reports_EndUpload()
+    public async Task A_dump_rule_that_holds_uploads_a_tagged_dump_once_within_the_dump_wait_and_deletes_it()
     {
         var (token, application, boot) = await NewProfiler();
         using var provider = Agent(boot, "Dump");
         await provider.GetRequiredService<ProfilerAgent>().Start();
 
         var dump = await DriveUntilUploaded(token, boot, dump: true, TimeSpan.FromMinutes(3));
-        provider.GetRequiredService<ProfilerAgent>().Dispose();
-
         string container = dump.BlobContainer.ContainerName;
         await AssertTags(container, container, application);
-        foreach (var file in Directory.GetFiles(".", $"*{boot.ProfilerID}*.dmp"))
+
+        // The rule keeps holding, but the configured dump wait has not passed: nothing more.
+        for (int i = 0; i < 10; i++)
         {
-            File.Delete(file);
+            UploadLoad.Log.Report(100);
+            await Task.Delay(500);
         }
+        provider.GetRequiredService<ProfilerAgent>().Dispose();
+        Assert.Single(await Traces(token, boot));
+        Assert.False(File.Exists(dump.FileName));
     }
 
     [Fact]
@@ -51,6 +55,7 @@ public class UploadTests
 
         var trace = await DriveUntilUploaded(token, boot, dump: false, TimeSpan.FromMinutes(5));
         Assert.EndsWith(".netperf.zip", trace.FileName);
+        Assert.Equal(TraceFileType.netperf, trace.TraceFileType);
         Assert.False(File.Exists(trace.FileName));
         await AssertTags(trace.BlobContainer.ContainerName, trace.FileName, application);
 

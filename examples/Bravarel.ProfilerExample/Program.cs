@@ -1,7 +1,7 @@
 // Example host app for the profiler agent. It reads Profiler.json (plus environment variables
 // such as Performance__Profiler__KeyID), verifies the dump and trace tools, starts the profiler,
 // then drives one of its counter rules over the threshold ("dump", the default, or "trace") until
-// the profiler has collected and uploaded, and stops it.
+// the profiler has collected, and stops it.
 using System.Diagnostics.Tracing;
 using Bravarel.Profiler;
 using Bravarel.Profiler.Extensions;
@@ -48,7 +48,7 @@ while (DateTime.UtcNow < deadline && !(collecting && profiler.State == ProfilerS
 }
 
 profiler.Stop();
-Console.WriteLine(collecting ? "Collected and uploaded; see the stand-in's trace list and the blobs." : "No collection happened.");
+Console.WriteLine(collecting ? "Collected; each upload's status is in the stand-in's trace list (GET /traces of the Web example)." : "No collection happened.");
 return collecting ? 0 : 2;
 
 /// <summary>

@@ -73,24 +73,20 @@ namespace Bravarel.Profiler.EventSources
 
                 if (_profilerTraceTimeCounter == null)
                 {
-                    // This counter reports trace collection time in ms, under the display name
-                    // "Trace Size".
                     this._profilerTraceTimeCounter = new(
                         "trace-time",
                         this,
                         () => Profiler.Counters.TraceCollectionTimeMs)
-                    { DisplayName = $"Trace Size", DisplayUnits = "ms" };
+                    { DisplayName = $"Trace Time", DisplayUnits = "ms" };
                 }
 
                 if (_profilerDumpTimeCounter == null)
                 {
-                    // This counter reports dump collection time in ms, under the display name
-                    // "Dump Size".
                     this._profilerDumpTimeCounter = new(
                         "dump-time",
                         this,
                         () => Profiler.Counters.DumpCollectionTimeMs)
-                    { DisplayName = $"Dump Size", DisplayUnits = "ms" };
+                    { DisplayName = $"Dump Time", DisplayUnits = "ms" };
                 }
 
                 if (_profilerTraceCounter == null)
@@ -140,12 +136,11 @@ namespace Bravarel.Profiler.EventSources
 
                 if (_profilerDumpWriteTimeCounter == null)
                 {
-                    // The display name string is shown exactly as written here.
                     this._profilerDumpWriteTimeCounter = new(
                         "dump-write-time",
                         this,
                         () => Profiler.Counters.DumpWriteTimeMs)
-                    { DisplayName = "Dupm Write Time", DisplayUnits = "ms" };
+                    { DisplayName = "Dump Write Time", DisplayUnits = "ms" };
                 }
             }
         }

@@ -1,4 +1,3 @@
-using Bravarel.Profiler.Extensions;
 using Bravarel.Profiler.Model.Configuration;
 using System.Diagnostics.Tracing;
 

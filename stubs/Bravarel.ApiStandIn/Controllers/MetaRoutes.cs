@@ -25,10 +25,11 @@ public static class MetaRoutes
         {
             routes.Add("Meta", "List" + list, "GET", call => call.State.Reference["meta"][list] ?? throw ApiException.NotFound($"Reference list '{list}'"), anonymous: true);
         }
+        string[] groupMethods = { "GET" };
         routes.Add("Meta", "ListEndpoints", "GET", call => new JObject
         {
-            ["key"] = new JObject { ["httpMethods"] = new JArray("GET"), ["acceptCorsPreflight"] = false },
-            ["elements"] = new JArray(routes.All.Where(r => r.Methods.SequenceEqual(new[] { "GET" })).OrderBy(r => r.Controller).ThenBy(r => r.Action).Select(r => new JObject
+            ["key"] = new JObject { ["httpMethods"] = new JArray(groupMethods), ["acceptCorsPreflight"] = false },
+            ["elements"] = new JArray(routes.All.Where(r => r.Methods.SequenceEqual(groupMethods)).OrderBy(r => r.Controller).ThenBy(r => r.Action).Select(r => new JObject
             {
                 ["displayName"] = $"{r.Controller}.{r.Action}",
                 ["route"] = $"/{r.Controller}/{r.Action}",

@@ -24,9 +24,10 @@ namespace Bravarel.Client.Extensions
 
             var group = JObject.Load(reader);
             var types = objectType.GetGenericArguments();
+            var listType = typeof(List<>).MakeGenericType(types[1]);
             var key = group.GetValue("key", StringComparison.OrdinalIgnoreCase)?.ToObject(types[0], serializer);
-            var elements = group.GetValue("elements", StringComparison.OrdinalIgnoreCase)?.ToObject(typeof(List<>).MakeGenericType(types[1]), serializer);
-            return Activator.CreateInstance(typeof(Grouping<,>).MakeGenericType(types), key, elements ?? Activator.CreateInstance(typeof(List<>).MakeGenericType(types[1])));
+            var elements = group.GetValue("elements", StringComparison.OrdinalIgnoreCase)?.ToObject(listType, serializer) ?? Activator.CreateInstance(listType);
+            return Activator.CreateInstance(typeof(Grouping<,>).MakeGenericType(types), key, elements);
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) =>

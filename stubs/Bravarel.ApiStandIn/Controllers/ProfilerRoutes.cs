@@ -22,7 +22,7 @@ public static class ProfilerRoutes
             .Where(p => State.SameId(Json.Text(p, "customerID"), call.CustomerID)).Select(p => Answer(call, p))));
         routes.Add("Profiler", "Delete", "DELETE", Delete);
         routes.Add("Profiler", "GetConfiguration", "GET", GetConfiguration);
-        routes.Add("Profiler", "GetProfilerConfiguration", "GET", GetProfilerConfiguration);
+        routes.Add("Profiler", "GetProfilerConfiguration", "POST", GetProfilerConfiguration);
         routes.AddAsync("Profiler", "StartUpload", "POST", StartUpload);
         routes.Add("Profiler", "EndUpload", "PUT", EndUpload);
     }
@@ -141,13 +141,14 @@ public static class ProfilerRoutes
     }
 
     /// <summary>
-    /// The configuration of the live profiler that the API key id and secret belong to; a wrong
-    /// secret is unauthorized.
+    /// The configuration of the live profiler that the API key id and secret of the body belong
+    /// to; a wrong secret is unauthorized.
     /// </summary>
     private static object GetProfilerConfiguration(Call call)
     {
-        var key = call.State.Store("ApiKey").Find(call.RequiredQuery("apiKey"));
-        if (key == null || !Json.IsNull(key, "deletedDate") || Json.Text(key, "secret") != call.Query("clientSecret"))
+        var body = call.BodyObject;
+        var key = call.State.Store("ApiKey").Find(Json.Text(body, "apiKey") ?? throw ApiException.BadRequest("The body names no API key."));
+        if (key == null || !Json.IsNull(key, "deletedDate") || Json.Text(key, "secret") != Json.Text(body, "clientSecret"))
         {
             throw new ApiException(401, "Unknown API key or wrong secret.");
         }

@@ -1,6 +1,9 @@
+using Bravarel.Client.Profiler;
 using Bravarel.Data.Api;
 using Bravarel.Data.Profiler;
 using Bravarel.Data.Trace;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using EndTraceRequest = Bravarel.Client.Profiler.Model.Profiler.EndTraceRequest;
 
 namespace Bravarel.Tests.Jobs;
@@ -40,5 +43,25 @@ public class ProfilerClientTests(StandInFixture f)
         Assert.Equal((TraceFileStatus.Uploading, "web-01", "Contoso"), (started.Status, started.Machine.Name, started.Customer.Name));
         Assert.NotNull(started.BlobContainer.BlobConnectionString);
         Assert.Equal((started.ID, TraceFileStatus.Uploaded, "shop.nettrace"), (ended.ID, ended.Status, ended.FileName));
+    }
+
+    [Fact]
+    public async Task The_configuration_request_carries_the_secret_in_its_body_not_its_url()
+    {
+        var handler = new RecordingHandler { ResponseBody = "{\"isEnabled\":true}" };
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+        {
+            ["Performance:Client:Environment"] = "Test",
+            ["Performance:Client:ApiUrl"] = "http://api.test",
+        }).Build();
+        var services = Client.Profiler.Extensions.DependencyInjectionExtensions.AddPerformanceClient(new ServiceCollection(), configuration);
+        services.AddHttpClient("SPEClient").ConfigurePrimaryHttpMessageHandler(() => handler);
+        using var provider = services.BuildServiceProvider();
+
+        await provider.GetRequiredService<ProfilerClient>().Profiler.GetProfilerConfiguration("tok", "key-1", "s3cret+/=");
+
+        var (request, body) = Assert.Single(handler.Requests);
+        Assert.DoesNotContain("s3cret", request.RequestUri!.ToString());
+        Assert.Contains("\"clientSecret\":\"s3cret+/=\"", body);
     }
 }

@@ -33,13 +33,12 @@ namespace Bravarel.Client.Profiler.Controllers
         /// </summary>
         public async Task<StatisticsContainer<ProfilerConfiguration>?> GetProfilerConfiguration(string jwtToken, string apiKey, string clientSecret)
         {
-            // The key and secret travel as query string values on a GET request, under the names
-            // "apiKey" and "clientSecret".
+            // The key and secret travel in the JSON body of a POST request, under the names
+            // "apiKey" and "clientSecret", so the secret never appears in the URL.
             var traceConfigurationContainer =
-                await SendS<ProfilerConfiguration>(HttpMethod.Get, nameof(GetProfilerConfiguration),
-                                                        jwtToken: jwtToken,
-                                                        queryStringValues:new QueryStringValue[] {
-                                                            QueryStringValue.Create("apiKey", apiKey), QueryStringValue.Create("clientSecret", clientSecret) });
+                await SendS<ProfilerConfiguration>(HttpMethod.Post, nameof(GetProfilerConfiguration),
+                                                        postBody: new { apiKey, clientSecret },
+                                                        jwtToken: jwtToken);
 
             return traceConfigurationContainer;
         }

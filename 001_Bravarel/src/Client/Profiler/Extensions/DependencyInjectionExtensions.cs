@@ -84,8 +84,8 @@ namespace Bravarel.Client.Profiler.Extensions
             // every creation.
             services.AddHttpClient("SPEClient", (serviceProvider, client) =>
             {
-                // ILogger may not be registered; the null-conditional call then skips logging.
-                var logger = serviceProvider.GetService<ILogger>();
+                // Logging may not be registered; the null-conditional call then skips logging.
+                var logger = serviceProvider.GetService<ILogger<ProfilerClient>>();
                 logger?.LogWarning($"Found API Client environment {performanceClientOptions.Environment} with url {urlFactory?.GetUrl()}");
                 // The Uri constructor throws if GetUrl returns null or a relative string.
                 client.BaseAddress = new Uri(urlFactory?.GetUrl()!);

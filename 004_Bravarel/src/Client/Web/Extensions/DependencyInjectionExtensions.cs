@@ -71,9 +71,9 @@ public static class DependencyInjectionExtensions
 
                 var options = serviceProvider.GetRequiredService<PerformanceClientOptions>();
 
-                // ILogger is optional here; when none is registered the environment and URL are
+                // Logging is optional here; when it is not registered the environment and URL are
                 // not logged.
-                var logger = serviceProvider.GetService<ILogger>();
+                var logger = serviceProvider.GetService<ILogger<ApiClient>>();
 
                 if (logger != null)
                 {

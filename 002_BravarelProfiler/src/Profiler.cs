@@ -79,6 +79,11 @@ namespace Bravarel.Profiler
         private bool _authError = false;
         private bool _disposed;
         /// <summary>
+        /// The handlers subscribed in the constructor, kept so that Dispose can unsubscribe them.
+        /// </summary>
+        private readonly EventHandler<PerformanceCounterEvaluator> _onThresholdExceeded;
+        private readonly ElapsedEventHandler _onRefreshElapsed;
+        /// <summary>
         /// Used to strip characters from blob tag values so that only letters, digits, spaces and
         /// hyphens remain.
         /// </summary>
@@ -123,7 +128,8 @@ namespace Bravarel.Profiler
             EventListener = new PerformanceEventListener(performanceEventListenerLogger, eventSourceActions);
             // Each threshold event is forwarded to ThresholdExceededHandler together with the
             // listener that raised it.
-            EventListener.ThresholdExceeded += async (object s, PerformanceCounterEvaluator e) => await ThresholdExceededHandler(s, e);
+            _onThresholdExceeded = async (object s, PerformanceCounterEvaluator e) => await ThresholdExceededHandler(s, e);
+            EventListener.ThresholdExceeded += _onThresholdExceeded;
 
             // The timer is created disabled. Start sets its interval and enables it.
             _configurationRefreshTimer = new System.Timers.Timer()
@@ -132,7 +138,8 @@ namespace Bravarel.Profiler
                 Enabled = false,
             };
 
-            _configurationRefreshTimer.Elapsed += async (object s, ElapsedEventArgs e) => { await refreshConfiguration(s, e); };
+            _onRefreshElapsed = async (object s, ElapsedEventArgs e) => { await refreshConfiguration(s, e); };
+            _configurationRefreshTimer.Elapsed += _onRefreshElapsed;
         }
 
         /// <summary>
@@ -144,8 +151,16 @@ namespace Bravarel.Profiler
             if (ResetEvent != null)
                 ResetEvent(this, EventArgs.Empty);
 
-            // Get new configuration, and reset and change timer
-            await getConfiguration();
+            // Get new configuration, and reset and change timer. A failure is logged and the
+            // current configuration stays until the next tick.
+            try
+            {
+                await getConfiguration();
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Error refreshing configuration.");
+            }
         }
 
         /// <summary>
@@ -163,15 +178,15 @@ namespace Bravarel.Profiler
             int minute = nextModMinute % 60;
 
             int dayRemainder = 0;
-            // A result of 24:00 is written as 00:00 with the day advanced by one. The day is
-            // advanced inside the DateTime constructor.
+            // A result of 24:00 is written as 00:00 with the day advanced by one, through AddDays
+            // so that the month and year roll over too.
             if (hour == 24)
             {
                 hour = 0;
                 dayRemainder++;
             }
 
-            DateTime res = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day + dayRemainder, hour, minute, 0);
+            DateTime res = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, hour, minute, 0).AddDays(dayRemainder);
 
             // When the minute is unchanged, the input was already on a boundary, so one more
             // interval is added to keep the result strictly later.
@@ -292,6 +307,9 @@ namespace Bravarel.Profiler
             var configurationStatistics = await this._apiClient.Profiler.GetProfilerConfiguration(this._apiAccessToken, this._bootstrapConfiguration.KeyID, this._bootstrapConfiguration.Secret);
 
             this.configuration = configurationStatistics.Entity;
+            // An answer without a configuration leaves none, and the waits as they were.
+            if (configuration == null)
+                return false;
             this._dumpWaitMs = configuration.DumpWaitMins * 60 * 1000;
 
             this._traceDefaultWaitMs = configuration.TraceWaitMins * 60 * 1000;
@@ -557,7 +575,7 @@ namespace Bravarel.Profiler
 
                                 Bravarel.Client.Model.Trace.BlobContainer blobContainer = dumpTraceFile.Entity.BlobContainer;
                                 BlobContainerClient containerClient = new BlobContainerClient(new Uri(blobContainer.BlobConnectionString));
-                                BlobClient blobClient = containerClient.GetBlobClient(blobContainer.ContainerName);
+                                BlobClient blobClient = containerClient.GetBlobClient(dumpFileName);
 
                                 DateTime startWrite = DateTime.Now;
                                 using (FileStream readFileStream = new FileStream(dumpFileName, FileMode.Open))
@@ -586,6 +604,11 @@ namespace Bravarel.Profiler
                                 Counters.SetDumpWriteTimeMs(writeTime);
 
                                 this._logger.LogInformation("Blob write duration of " + writeTime);
+                            }
+                            else
+                            {
+                                // Stopped before writing: the dump is reported as not uploaded.
+                                throw new InvalidOperationException("The profiler stopped before the dump was written.");
                             }
                         }
                         catch (Exception e)
@@ -651,6 +674,9 @@ namespace Bravarel.Profiler
 
                 if (traceTask != null)
                 {
+                    // The dump's errors were reported with the dump; the trace reports its own.
+                    blobException = null;
+                    traceExceptionType = traceExceptionJson = blobExceptionType = blobExceptionJson = null;
                     try
                     {
                         (bool success, int exitCode, string errorMessage) = await traceTask;
@@ -703,6 +729,11 @@ namespace Bravarel.Profiler
 
                                     this._logger.LogWarning("Blob write duration of " + writeTime);
                                 }
+                                else
+                                {
+                                    // Stopped before writing: the trace is reported as not uploaded.
+                                    throw new InvalidOperationException("The profiler stopped before the trace was written.");
+                                }
                             }
                             catch (Exception e)
                             {
@@ -714,8 +745,9 @@ namespace Bravarel.Profiler
                         else
                         {
                             // A trace that finishes with success false is logged with its exit
-                            // code but not reported as a trace exception.
+                            // code and reported as a trace exception.
                             this._logger.LogError($"Unable to collect trace with exit code {exitCode}: {errorMessage}");
+                            traceException = new InvalidOperationException($"Unable to collect trace with exit code {exitCode}: {errorMessage}");
                             Counters.AddErrors(1);
                         }
                     }
@@ -727,8 +759,6 @@ namespace Bravarel.Profiler
                     }
                     finally
                     {
-                        // blobException may still hold the dump's blob error from above, in which
-                        // case it is reported again with the trace.
                         if (blobException != null)
                         {
                             blobExceptionType = blobException.GetType().FullName;
@@ -840,8 +870,9 @@ namespace Bravarel.Profiler
 
             if (disposing)
             {
-                EventListener.ThresholdExceeded -= async (object s, PerformanceCounterEvaluator e) => await ThresholdExceededHandler(s, e);
-                _configurationRefreshTimer.Elapsed -= async (object s, ElapsedEventArgs e) => { await refreshConfiguration(s, e); };
+                EventListener.ThresholdExceeded -= _onThresholdExceeded;
+                _configurationRefreshTimer.Elapsed -= _onRefreshElapsed;
+                _configurationRefreshTimer.Dispose();
 
                 EventListener.Dispose();
             }

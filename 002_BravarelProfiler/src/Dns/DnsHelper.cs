@@ -10,11 +10,10 @@ namespace Bravarel.Profiler.Dns
     public static class DnsHelper
     {
         /// <summary>
-        /// This stores only the hash code of each failed address, so two addresses with the same
-        /// hash share an entry. It grows without bound for the process lifetime and is used without
-        /// locking.
+        /// This stores each failed address. It grows without bound for the process lifetime, and
+        /// every use holds its lock, since lookups run on several threads.
         /// </summary>
-        private static readonly HashSet<int> FailedLookups = new HashSet<int>();
+        private static readonly HashSet<IPAddress> FailedLookups = new HashSet<IPAddress>();
 
         /// <summary>
         /// Attempts to retrieve a host entry, caching when a failure occurs.
@@ -25,12 +24,15 @@ namespace Bravarel.Profiler.Dns
         public static bool TryGetHostEntry(IPAddress hostNameOrAddress, out IPHostEntry? hostEntry)
         {
             // Bail out, we know it's not in the cache.
-            if (FailedLookups.Contains(hostNameOrAddress.GetHashCode()))
+            lock (FailedLookups)
             {
-                // A cached failure skips the network lookup entirely; an address that failed once
-                // is never retried.
-                hostEntry = null;
-                return false;
+                if (FailedLookups.Contains(hostNameOrAddress))
+                {
+                    // A cached failure skips the network lookup entirely; an address that failed once
+                    // is never retried.
+                    hostEntry = null;
+                    return false;
+                }
             }
 
             Stopwatch sw = new Stopwatch();
@@ -49,14 +51,14 @@ namespace Bravarel.Profiler.Dns
                 sw.Stop();
                 // Only SocketException and ArgumentException are cached as failures; other
                 // exceptions propagate to the caller.
-                FailedLookups.Add(hostNameOrAddress.GetHashCode());
+                lock (FailedLookups) FailedLookups.Add(hostNameOrAddress);
                 hostEntry = null;
                 return false;
             }
             catch (ArgumentException)
             {
                 sw.Stop();
-                FailedLookups.Add(hostNameOrAddress.GetHashCode());
+                lock (FailedLookups) FailedLookups.Add(hostNameOrAddress);
                 hostEntry = null;
                 return false;
             }

@@ -201,17 +201,19 @@ namespace Bravarel.Profiler.EventSources
         /// <param name="command">A <see cref="EventCommandEventArgs"/>.</param>
         protected override void OnEventCommand(EventCommandEventArgs command)
         {
-            // Enable restarts a stopped timer; any other command, including Update, stops it.
+            // Enable restarts a stopped timer; any other command stops it once no listener has the
+            // source enabled. A command that comes while the base constructor runs finds no timer
+            // yet; the constructor starts it.
             if (command.Command == EventCommand.Enable)
             {
-                if (!_timer.Enabled)
+                if (_timer?.Enabled == false)
                 {
                     _timer.Start();
                 }
             }
-            else
+            else if (!IsEnabled())
             {
-                _timer.Stop();
+                _timer?.Stop();
             }
         }
 

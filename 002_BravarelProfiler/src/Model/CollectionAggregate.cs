@@ -39,9 +39,9 @@ namespace Bravarel.Profiler.Model
             hash *= 23 + CollectTrace.GetHashCode();
             hash *= 23 + TraceFileType.GetHashCode();
             // The lists hash by reference, so aggregates with equal contents in separate lists
-            // hash differently.
-            hash *= 23 + Providers.GetHashCode();
-            hash *= 23 + ClrEvents.GetHashCode();
+            // hash differently; a default aggregate's null lists hash as 0.
+            hash *= 23 + (Providers?.GetHashCode() ?? 0);
+            hash *= 23 + (ClrEvents?.GetHashCode() ?? 0);
             hash *= 23 + TriggerType.GetHashCode();
             hash *= 23 + TriggerOrder.GetHashCode();
             hash *= 23 + LastTriggerValue.GetHashCode();

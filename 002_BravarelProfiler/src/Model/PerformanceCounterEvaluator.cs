@@ -13,10 +13,10 @@ namespace Bravarel.Profiler.Model
         private readonly int _queueDepth = 10;
 
         /// <summary>
-        /// This divides by the configured depth, not by the number of queued values. With depth 10
-        /// and the three values 3, 6 and 9, Average is 18 / 10 = 1.8.
+        /// This divides by the number of queued values, at most the configured depth. With depth
+        /// 10 and the three values 3, 6 and 9, Average is 18 / 3 = 6.
         /// </summary>
-        public float Average => _valueQueue!.Count > 0 ? _valueQueue.Aggregate((seed, acc) => acc + seed) / _queueDepth : 0;
+        public float Average => _valueQueue!.Count > 0 ? _valueQueue.Average() : 0;
 
         public float Total => _valueQueue!.Count > 0 ? _valueQueue.Aggregate((seed, acc) => acc + seed) : 0f;
 
@@ -33,14 +33,14 @@ namespace Bravarel.Profiler.Model
                     return null;
                 }
 
-                if (!_valueQueue.TryPeek(out float currentValue))
+                if (!_valueQueue.TryPeek(out _))
                 {
                     return null;
                 }
 
-                // TryPeek returns the oldest queued value, so this is the oldest minus the
-                // second-oldest, not the newest change.
-                return currentValue - _valueQueue.Skip(1).FirstOrDefault();
+                // The newest value minus the one before it, from one snapshot of the queue.
+                float[] values = _valueQueue.ToArray();
+                return values[^1] - values[^2];
             }
         }
 
@@ -48,11 +48,10 @@ namespace Bravarel.Profiler.Model
         {
             get
             {
-                // TryPeek reads the head, which is the oldest retained value, not the one most
-                // recently set.
-                if (_valueQueue.Count > 0 && _valueQueue.TryPeek(out float currentValue))
+                // The tail of the queue is the value most recently set.
+                if (_valueQueue.Count > 0)
                 {
-                    return currentValue;
+                    return _valueQueue.Last();
                 }
 
                 return null;
@@ -90,13 +89,9 @@ namespace Bravarel.Profiler.Model
 
         public override int GetHashCode()
         {
+            // Equals compares only Action, so the hash is Action's alone and stays the same as
+            // values arrive.
             var hash = Action!.GetHashCode();
-            if (LastValue.HasValue)
-            {
-                // The hash uses LastValue while Equals compares only Action, so evaluators that
-                // are equal can hash differently once values arrive.
-                hash *= LastValue.GetHashCode();
-            }
             return hash;
         }
 

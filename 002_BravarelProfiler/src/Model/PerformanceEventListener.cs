@@ -12,11 +12,10 @@ namespace Bravarel.Profiler.Model
     public class PerformanceEventListener : EventListener, IPerformanceEventEvaluator
     {
         /// <summary>
-        /// Shared by every instance, and it is static, so each constructor adds another Elapsed
-        /// handler to the same timer. Because AutoReset is false it fires once, 2 seconds after the
-        /// last restart.
+        /// Each listener has its own timer, so it initializes only its own sources. Because
+        /// AutoReset is false it fires once, 2 seconds after the last restart.
         /// </summary>
-        static readonly System.Timers.Timer _initializerTimer = new System.Timers.Timer(2000) { AutoReset = false };
+        readonly System.Timers.Timer _initializerTimer = new System.Timers.Timer(2000) { AutoReset = false };
 
         public readonly PerformanceCounterEvaluatorList CounterEvaluators;
         private readonly ILogger<PerformanceEventListener> _logger = null!;

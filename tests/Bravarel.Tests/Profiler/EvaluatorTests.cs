@@ -29,13 +29,13 @@ public class EvaluatorTests
         return evaluator;
     }
 
-    // Values 3, 6, 9: Average = 18 / depth 10 = 1.8, Total = 18; with depth 2 only 6 and 9 stay.
+    // Values 3, 6, 9: Average = 18 / 3 values = 6, Total = 18; with depth 2 only 6 and 9 stay.
     [Theory]
-    [InlineData(10, null, ">", 1.7f, true)]
-    [InlineData(10, null, ">", 1.8f, false)]
-    [InlineData(10, null, "<", 1.9f, true)]
-    [InlineData(10, null, "<", 1.8f, false)]
-    [InlineData(10, null, "=", 1.8f, true)]
+    [InlineData(10, null, ">", 5.9f, true)]
+    [InlineData(10, null, ">", 6f, false)]
+    [InlineData(10, null, "<", 6.1f, true)]
+    [InlineData(10, null, "<", 6f, false)]
+    [InlineData(10, null, "=", 6f, true)]
     [InlineData(10, null, "=", 18f, false)]
     [InlineData(10, "Total", "=", 18f, true)]
     [InlineData(2, "Total", "=", 15f, true)]
@@ -45,6 +45,21 @@ public class EvaluatorTests
         var evaluator = Evaluator("c", op, threshold, depth: depth, thresholdOverride: thresholdOverride, values: [3, 6, 9]);
 
         Assert.Equal(expected, evaluator.ShouldCollect);
+    }
+
+    [Fact]
+    public void LastValue_is_the_newest_and_hashes_hold_as_values_arrive()
+    {
+        var evaluator = Evaluator("c", ">", 1);
+        var set = new HashSet<PerformanceCounterEvaluator> { evaluator };
+        foreach (var value in new float[] { 3, 6, 9 })
+        {
+            evaluator.SetCurrentValue(value);
+        }
+
+        Assert.Equal(9f, evaluator.LastValue);
+        Assert.Contains(evaluator, set);
+        Assert.Equal(default(CollectionAggregate).GetHashCode(), default(CollectionAggregate).GetHashCode());
     }
 
     [Fact]

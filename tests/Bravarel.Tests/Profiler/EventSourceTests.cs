@@ -11,8 +11,8 @@ using ProfilerAgent = Bravarel.Profiler.Profiler;
 namespace Bravarel.Tests.Profiler;
 
 /// <summary>
-/// Event sources and listeners share process-wide state (EventSource commands, the listener's
-/// static initializer timer), so these tests run alone, one at a time.
+/// Event sources and listeners share process-wide state (EventSource commands), so these tests
+/// run alone, one at a time.
 /// </summary>
 [CollectionDefinition(Name, DisableParallelization = true)]
 public class EventSourceCollection
@@ -100,9 +100,6 @@ public class ProfilerEventSourceTests
         try
         {
             var port = ((IPEndPoint)server.LocalEndpoint).Port;
-            using var client = new TcpClient();
-            await client.ConnectAsync(IPAddress.Loopback, port);
-            using var accepted = await server.AcceptTcpClientAsync();
             var established = new TaskCompletionSource<int>(TaskCreationOptions.RunContinuationsAsynchronously);
             using var listener = new TestListener();
             listener.Written += e =>
@@ -114,6 +111,15 @@ public class ProfilerEventSourceTests
                 }
             };
             listener.Enable(BravarelTcpEventSource.EventSourceName, EventLevel.Informational);
+            // A second session that enables and disables the source leaves the first one's events.
+            using (var other = new TestListener())
+            {
+                other.Enable(BravarelTcpEventSource.EventSourceName, EventLevel.Informational);
+                other.DisableEvents(BravarelTcpEventSource.Log);
+            }
+            using var client = new TcpClient();
+            await client.ConnectAsync(IPAddress.Loopback, port);
+            using var accepted = await server.AcceptTcpClientAsync();
 
             Assert.Equal(1, await established.Task.WaitAsync(TimeSpan.FromSeconds(15)));
         }

@@ -1,4 +1,5 @@
 using System.Diagnostics.Tracing;
+using System.Reflection;
 using Azure.Storage.Blobs;
 using Bravarel.Client.Registration;
 using Bravarel.Data.Configuration;
@@ -32,8 +33,7 @@ public class UploadTests
         await provider.GetRequiredService<ProfilerAgent>().Start();
 
         var dump = await DriveUntilUploaded(token, boot, dump: true, TimeSpan.FromMinutes(3));
-        string container = dump.BlobContainer.ContainerName;
-        await AssertTags(container, container, application);
+        await AssertTags(dump.BlobContainer.ContainerName, dump.FileName, application);
 
         // The rule keeps holding, but the configured dump wait has not passed: nothing more.
         for (int i = 0; i < 10; i++)
@@ -66,6 +66,30 @@ public class UploadTests
             await Task.Delay(500);
         }
         Assert.Single(await Traces(token, boot));
+    }
+
+    [Fact]
+    public async Task A_refresh_that_fails_leaves_the_agent_refreshing()
+    {
+        string token = await _standIn.Login(StandInFixture.Uma, StandInFixture.UmaPassword);
+        var profiler = await _standIn.NewProfiler(token);
+        _standIn.Use(token);
+        var boot = (await _standIn.Api.Profiler.GetConfiguration(profiler.Application.Name, profiler.Environment.Name)).Entity;
+        using var provider = Agent(boot, "Dump");
+        var agent = provider.GetRequiredService<ProfilerAgent>();
+        await agent.Start();
+
+        // The key's new secret makes every refresh fail; the timer's ticks keep coming.
+        await _standIn.Api.Profiler.ResetApiKey(profiler.ID);
+        int resets = 0;
+        agent.ResetEvent += (_, _) => Interlocked.Increment(ref resets);
+        var timer = (System.Timers.Timer)typeof(ProfilerAgent).GetField("_configurationRefreshTimer", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(agent)!;
+        timer.Interval = 100;
+        for (int i = 0; i < 100 && Volatile.Read(ref resets) < 5; i++)
+        {
+            await Task.Delay(100);
+        }
+        Assert.True(Volatile.Read(ref resets) >= 5);
     }
 
     private async Task<(string Token, string Application, BootstrapConfiguration Boot)> NewProfiler()

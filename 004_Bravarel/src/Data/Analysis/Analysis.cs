@@ -6,13 +6,12 @@ using Bravarel.Data.Trace;
 namespace Bravarel.Data.Analysis
 {
     /// <summary>
-    /// Wraps analyses returned for a trace; the fields are readonly and the constructor sets
-    /// neither, so they keep their defaults.
+    /// Wraps analyses returned for a trace; both are settable, so a reply's values are read in.
     /// </summary>
     public class AnalysisReport
     {
-        public readonly bool IsPartialReport;
-        public readonly List<Analysis> Analysis;
+        public bool IsPartialReport { get; set; }
+        public List<Analysis> Analysis { get; set; }
 
         public AnalysisReport() { }
     }

@@ -33,11 +33,6 @@ namespace Bravarel.Profiler.Model
                     return null;
                 }
 
-                if (!_valueQueue.TryPeek(out _))
-                {
-                    return null;
-                }
-
                 // The newest value minus the one before it, from one snapshot of the queue.
                 float[] values = _valueQueue.ToArray();
                 return values[^1] - values[^2];

@@ -9,7 +9,7 @@ using EndTraceRequest = Bravarel.Client.Profiler.Model.Profiler.EndTraceRequest;
 namespace Bravarel.Tests.Jobs;
 
 /// <summary>
-/// Job 15: the profiler's own client (001 ProfilerClient, through 001's AddPerformanceClient).
+/// Job 15: the profiler's own client (ProfilerClient, through Bravarel.Client.Profiler's AddPerformanceClient).
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class ProfilerClientTests(StandInFixture f)

@@ -5,7 +5,7 @@ using Bravarel.Client.Registration;
 using Bravarel.Data.Configuration;
 using Bravarel.Data.Trace;
 using Bravarel.Profiler.Extensions;
-using Bravarel.Tests.Jobs;
+using Bravarel.Tests.Api;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using ProfilerAgent = Bravarel.Profiler.Profiler;

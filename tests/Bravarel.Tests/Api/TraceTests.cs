@@ -3,10 +3,10 @@ using Bravarel.Client.Model.Issues;
 using Bravarel.Client.Model.User;
 using Bravarel.Data.Trace;
 
-namespace Bravarel.Tests.Jobs;
+namespace Bravarel.Tests.Api;
 
 /// <summary>
-/// Job 8 (the trace files profilers upload) and job 9 (their analysis and pull requests).
+/// The trace files profilers upload, their analysis and pull requests.
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class TraceTests(StandInFixture f)

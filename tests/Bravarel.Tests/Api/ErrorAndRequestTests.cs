@@ -1,11 +1,11 @@
 using Bravarel.Client.Exceptions;
 using Bravarel.Data.Api;
 
-namespace Bravarel.Tests.Jobs;
+namespace Bravarel.Tests.Api;
 
 /// <summary>
-/// Job 13 (the API's failures raise the client exceptions; ErrorController's samples) and job 14
-/// (the Web controllers send the current request's bearer token).
+/// The API's failures raise the client exceptions (and ErrorController's samples), and the Web
+/// controllers send the current request's bearer token.
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class ErrorAndRequestTests(StandInFixture f)

@@ -1,10 +1,10 @@
 using Bravarel.Client.Model.Customers;
 using Bravarel.Data.Web.GetStarted;
 
-namespace Bravarel.Tests.Jobs;
+namespace Bravarel.Tests.Api;
 
 /// <summary>
-/// Job 10 (the Meta reference lists and the endpoints grouped by HTTP method) and job 11 (onboarding through GetStarted).
+/// The Meta reference lists and the endpoints grouped by HTTP method, and onboarding through GetStarted.
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class ReferenceAndOnboardingTests(StandInFixture f)

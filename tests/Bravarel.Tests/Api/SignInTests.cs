@@ -4,10 +4,10 @@ using Bravarel.Data.Api;
 using Bravarel.Data.Web.User;
 using Environment = Bravarel.Client.Model.Environments.Environment;
 
-namespace Bravarel.Tests.Jobs;
+namespace Bravarel.Tests.Api;
 
 /// <summary>
-/// Job 1: a user signs in with Login or LoginSync, a profiler with its API key (LoginProfiler).
+/// A user signs in with Login or LoginSync, a profiler with its API key (LoginProfiler).
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class SignInTests(StandInFixture f)

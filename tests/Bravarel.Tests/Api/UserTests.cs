@@ -4,10 +4,10 @@ using CreateAnalystModel = Bravarel.Client.Model.User.CreateAnalystModel;
 using CreateSalesModel = Bravarel.Client.Model.User.CreateSalesModel;
 using UpdateContactSettingsRequestModel = Bravarel.Client.Model.User.UpdateContactSettingsRequestModel;
 
-namespace Bravarel.Tests.Jobs;
+namespace Bravarel.Tests.Api;
 
 /// <summary>
-/// Job 2: the user accounts, through the Web UserController of ApiClient.
+/// The user accounts, through the Web UserController of ApiClient.
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class UserTests(StandInFixture f)

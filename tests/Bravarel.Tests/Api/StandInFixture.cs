@@ -19,7 +19,7 @@ using ProfilerModel = Bravarel.Client.Model.Profiler.Profiler;
 using TraceFile = Bravarel.Client.Model.Trace.TraceFile;
 using Environment = Bravarel.Client.Model.Environments.Environment;
 
-namespace Bravarel.Tests.Jobs;
+namespace Bravarel.Tests.Api;
 
 /// <summary>
 /// Starts the API stand-in in process, once for the whole run, on a free port of 127.0.0.1, and

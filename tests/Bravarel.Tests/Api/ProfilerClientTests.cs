@@ -6,10 +6,10 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using EndTraceRequest = Bravarel.Client.Profiler.Model.Profiler.EndTraceRequest;
 
-namespace Bravarel.Tests.Jobs;
+namespace Bravarel.Tests.Api;
 
 /// <summary>
-/// Job 15: the profiler's own client (ProfilerClient, through Bravarel.Client.Profiler's AddPerformanceClient).
+/// The profiler's own client (ProfilerClient, through Bravarel.Client.Profiler's AddPerformanceClient).
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class ProfilerClientTests(StandInFixture f)

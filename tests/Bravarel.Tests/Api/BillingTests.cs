@@ -2,10 +2,10 @@ using Bravarel.Data.Account;
 using Bravarel.Data.Web.Payment;
 using Stripe;
 
-namespace Bravarel.Tests.Jobs;
+namespace Bravarel.Tests.Api;
 
 /// <summary>
-/// Job 12: the billing passthrough of Stripe entities, through ApiClient.Stripe.
+/// The billing passthrough of Stripe entities, through ApiClient.Stripe.
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class BillingTests(StandInFixture f)

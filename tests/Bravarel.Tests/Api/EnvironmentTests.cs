@@ -3,11 +3,10 @@ using Bravarel.Client.Model.Environments;
 using Bravarel.Data.Web.Profiler;
 using Environment = Bravarel.Client.Model.Environments.Environment;
 
-namespace Bravarel.Tests.Jobs;
+namespace Bravarel.Tests.Api;
 
 /// <summary>
-/// Job 5 (applications, environments, machines, roles), job 6 (API keys) and job 7 (profiler
-/// management).
+/// Applications, environments, machines and roles, API keys, and profiler management.
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class EnvironmentTests(StandInFixture f)

@@ -4,10 +4,10 @@ using Bravarel.Client.Web.Controllers;
 using Bravarel.Data.Web.Customers;
 using Bravarel.Client.Exceptions;
 
-namespace Bravarel.Tests.Jobs;
+namespace Bravarel.Tests.Api;
 
 /// <summary>
-/// Job 3 (customers) and job 4 (contacts, help, problem descriptions, knowledge milestones).
+/// Customers, and their contacts, help, problem descriptions and knowledge milestones.
 /// </summary>
 [Collection(StandInCollection.Name)]
 public class CustomerTests(StandInFixture f)

@@ -57,7 +57,7 @@ namespace Bravarel.Profiler
         /// The default is 1 hour (3,600,000 ms) until a configuration is loaded.
         /// </summary>
         private int _traceDefaultWaitMs = 3600000;
-        private Nullable<DateTime> _lastDumpCollectionTime = null;
+        private DateTime? _lastDumpCollectionTime = null;
         private object _lastTraceCollectionTimeLock = new();
         private readonly int _processID;
         private readonly int _maxTraceTriggerType;
@@ -172,7 +172,7 @@ namespace Bravarel.Profiler
         private static DateTime RoundToNearestModMinute(DateTime dateTime, int modMinutes)
         {
             int minutesSinceStartOfDay = (dateTime.Hour * 60) + dateTime.Minute;
-            int nextModMinute = (int)Math.Ceiling((double)minutesSinceStartOfDay / (double)modMinutes) * modMinutes;
+            int nextModMinute = (int)Math.Ceiling((double)minutesSinceStartOfDay / modMinutes) * modMinutes;
 
             int hour = nextModMinute / 60;
             int minute = nextModMinute % 60;
@@ -202,7 +202,7 @@ namespace Bravarel.Profiler
         {
             // There are 10,000 ticks per millisecond. Convert.ToInt32 throws OverflowException
             // once the result exceeds int.MaxValue, which is about 24.8 days.
-            return Convert.ToInt32(ticks / 10000);
+            return Convert.ToInt32(ticks / TimeSpan.TicksPerMillisecond);
         }
 
         private int getRandomIntervalTimeout(double remainingMilliseconds)
@@ -218,9 +218,7 @@ namespace Bravarel.Profiler
         {
             if (await login() == true)
             {
-                Task<bool> configurationTask = getConfiguration();
-
-                if (await configurationTask == true)
+                if (await getConfiguration())
                 {
                     if (!_timersInitialized)
                     {
@@ -367,26 +365,25 @@ namespace Bravarel.Profiler
             double dumpWait = this._lastDumpCollectionTime == null ? this._dumpWaitMs : DateTime.UtcNow.Subtract(this._lastDumpCollectionTime.Value).TotalMilliseconds;
             double traceWait = 0;
 
-            int triggerInt = Convert.ToInt32(collectionAggregate.TriggerType);
+            int triggerInt = (int)collectionAggregate.TriggerType;
             // Decodes TriggerType as bit flags. Candidate powers of two 2^1 to 2^(n/2) are tested
             // against n. For example, n = 6 gives the range 1..3, the powers 2, 4 and 8, and the
             // set bits 2 and 4. Bit 1 is never produced here.
-            var triggerInts = Enumerable.Range(1, triggerInt / 2);
-            var triggerIntPower = triggerInts.Select((tr) => { return Convert.ToInt32(Math.Pow(2, tr)); });
-            var triggerEnums = triggerIntPower.Where((tr) => { return ((triggerInt & tr) != 0); });
+            var exponents = Enumerable.Range(1, triggerInt / 2);
+            var bitValues = exponents.Select((tr) => { return Convert.ToInt32(Math.Pow(2, tr)); });
+            var setTriggerBits = bitValues.Where((tr) => { return ((triggerInt & tr) != 0); });
 
             if (collectionAggregate.CollectTrace)
             {
                 lock (this._lastTraceCollectionTimeLock)
                 {
-                    if (triggerEnums.Any())
+                    if (setTriggerBits.Any())
                     {
                         // When several trigger bits have a history, the last one iterated decides
                         // traceWait.
-                        foreach (var triggerEnum in triggerEnums)
+                        foreach (var triggerBit in setTriggerBits)
                         {
-                            DateTime lastTrace;
-                            if (this._lastTraceCollectionTime.TryGetValue(triggerEnum, out lastTrace))
+                            if (this._lastTraceCollectionTime.TryGetValue(triggerBit, out DateTime lastTrace))
                             {
                                 traceWait = DateTime.UtcNow.Subtract(lastTrace).TotalMilliseconds;
                             }
@@ -400,10 +397,9 @@ namespace Bravarel.Profiler
                     }
                     else
                     {
-                        DateTime lastTrace;
                         // With no flag bits set, the wait is tracked under the Default trigger
                         // key.
-                        if (this._lastTraceCollectionTime.TryGetValue(Convert.ToInt32(TraceTriggerType.Default), out lastTrace))
+                        if (this._lastTraceCollectionTime.TryGetValue((int)TraceTriggerType.Default, out DateTime lastTrace))
                         {
                             traceWait = DateTime.UtcNow.Subtract(lastTrace).TotalMilliseconds;
                         }
@@ -571,16 +567,15 @@ namespace Bravarel.Profiler
                             if (_stateChanger.ChangeState(ProfilerState.Writing))
                             {
                                 this._logger.LogInformation("Starting dump blob upload " + dumpFileName);
-                                DateTime startWriteTime = DateTime.UtcNow;
 
-                                Bravarel.Client.Model.Trace.BlobContainer blobContainer = dumpTraceFile.Entity.BlobContainer;
+                                BlobContainer blobContainer = dumpTraceFile.Entity.BlobContainer;
                                 BlobContainerClient containerClient = new BlobContainerClient(new Uri(blobContainer.BlobConnectionString));
                                 BlobClient blobClient = containerClient.GetBlobClient(dumpFileName);
 
                                 DateTime startWrite = DateTime.Now;
                                 using (FileStream readFileStream = new FileStream(dumpFileName, FileMode.Open))
                                 {
-                                    var response = await blobClient.UploadAsync(readFileStream, true);
+                                    await blobClient.UploadAsync(readFileStream, true);
                                     readFileStream.Flush();
                                     readFileStream.Close();
                                 }
@@ -590,7 +585,7 @@ namespace Bravarel.Profiler
                                 // Tag values are passed through tagCleaner, so anything other than
                                 // letters, digits, spaces and hyphens is removed. For example,
                                 // "Prod.EU_1" becomes "ProdEU1".
-                                var setTagResponse = await blobClient.SetTagsAsync(new Dictionary<string, string>
+                                await blobClient.SetTagsAsync(new Dictionary<string, string>
                                     {
                                         { "Application", tagCleaner.Replace(dumpTraceFile.Entity.ApiKey.Application.Name, string.Empty) },
                                         { "Environment", tagCleaner.Replace(dumpTraceFile.Entity.ApiKey.Environment.Name, string.Empty) },
@@ -698,9 +693,8 @@ namespace Bravarel.Profiler
                                 if (_stateChanger.ChangeState(ProfilerState.Writing))
                                 {
                                     this._logger.LogInformation("Starting trace blob upload " + traceFileName);
-                                    DateTime startTraceWrite = DateTime.UtcNow;
-                                    Bravarel.Client.Model.Trace.BlobContainer blobContainer = traceFile.Entity.BlobContainer;
-                                    BlobContainerClient containerClient = new BlobContainerClient(new Uri(blobContainer.BlobConnectionString), null);
+                                    BlobContainer blobContainer = traceFile.Entity.BlobContainer;
+                                    BlobContainerClient containerClient = new BlobContainerClient(new Uri(blobContainer.BlobConnectionString));
                                     BlobClient blobClient = containerClient.GetBlobClient(traceFileName);
 
                                     DateTime startWrite = DateTime.Now;
@@ -708,12 +702,12 @@ namespace Bravarel.Profiler
                                     // the upload.
                                     using (FileStream readFileStream = new FileStream(traceFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                                     {
-                                        var response = await blobClient.UploadAsync(readFileStream, true);
+                                        await blobClient.UploadAsync(readFileStream, true);
                                         readFileStream.Flush();
                                         readFileStream.Close();
                                     }
 
-                                    var setTagResponse = await blobClient.SetTagsAsync(new Dictionary<string, string>
+                                    await blobClient.SetTagsAsync(new Dictionary<string, string>
                                     {
                                         { "Application", tagCleaner.Replace(traceFile.Entity.ApiKey.Application.Name, string.Empty) },
                                         { "Environment", tagCleaner.Replace(traceFile.Entity.ApiKey.Environment.Name, string.Empty) },
@@ -802,19 +796,19 @@ namespace Bravarel.Profiler
                         // the next wait is measured from this attempt.
                         lock (this._lastTraceCollectionTimeLock)
                         {
-                            if (triggerEnums.Any())
+                            if (setTriggerBits.Any())
                             {
-                                foreach (var triggerEnum in triggerEnums)
+                                foreach (var triggerBit in setTriggerBits)
                                 {
-                                    if (!this._lastTraceCollectionTime.TryAdd(triggerEnum, DateTime.UtcNow))
+                                    if (!this._lastTraceCollectionTime.TryAdd(triggerBit, DateTime.UtcNow))
                                     {
-                                        this._lastTraceCollectionTime[triggerEnum] = DateTime.UtcNow;
+                                        this._lastTraceCollectionTime[triggerBit] = DateTime.UtcNow;
                                     }
                                 }
                             }
                             else
                             {
-                                this._lastTraceCollectionTime[Convert.ToInt32(TraceTriggerType.Default)] = DateTime.UtcNow;
+                                this._lastTraceCollectionTime[(int)TraceTriggerType.Default] = DateTime.UtcNow;
                             }
                         }
                     }

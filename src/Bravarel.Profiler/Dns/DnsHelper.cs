@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 
@@ -18,15 +17,15 @@ namespace Bravarel.Profiler.Dns
         /// <summary>
         /// Attempts to retrieve a host entry, caching when a failure occurs.
         /// </summary>
-        /// <param name="hostNameOrAddress">The hostname or address.</param>
+        /// <param name="address">The hostname or address.</param>
         /// <param name="hostEntry">The returned host entry <see cref="IPHostEntry"/>.</param>
         /// <returns><c>true</c> if the host entry is available. Else, <c>false</c>.</returns>
-        public static bool TryGetHostEntry(IPAddress hostNameOrAddress, out IPHostEntry? hostEntry)
+        public static bool TryGetHostEntry(IPAddress address, out IPHostEntry? hostEntry)
         {
             // Bail out, we know it's not in the cache.
             lock (FailedLookups)
             {
-                if (FailedLookups.Contains(hostNameOrAddress))
+                if (FailedLookups.Contains(address))
                 {
                     // A cached failure skips the network lookup entirely; an address that failed once
                     // is never retried.
@@ -35,30 +34,23 @@ namespace Bravarel.Profiler.Dns
                 }
             }
 
-            Stopwatch sw = new Stopwatch();
-            sw.Start();
-
             try
             {
-                // This is a blocking call and may take long for unresolvable addresses. The
-                // stopwatch is stopped on every path, but its value is never read.
-                hostEntry = System.Net.Dns.GetHostEntry(hostNameOrAddress);
-                sw.Stop();
+                // This is a blocking call and may take long for unresolvable addresses.
+                hostEntry = System.Net.Dns.GetHostEntry(address);
                 return true;
             }
             catch (SocketException)
             {
-                sw.Stop();
                 // Only SocketException and ArgumentException are cached as failures; other
                 // exceptions propagate to the caller.
-                lock (FailedLookups) FailedLookups.Add(hostNameOrAddress);
+                lock (FailedLookups) FailedLookups.Add(address);
                 hostEntry = null;
                 return false;
             }
             catch (ArgumentException)
             {
-                sw.Stop();
-                lock (FailedLookups) FailedLookups.Add(hostNameOrAddress);
+                lock (FailedLookups) FailedLookups.Add(address);
                 hostEntry = null;
                 return false;
             }

@@ -77,7 +77,7 @@ namespace Bravarel.Profiler.EventSources
                         "trace-time",
                         this,
                         () => Profiler.Counters.TraceCollectionTimeMs)
-                    { DisplayName = $"Trace Time", DisplayUnits = "ms" };
+                    { DisplayName = "Trace Time", DisplayUnits = "ms" };
                 }
 
                 if (_profilerDumpTimeCounter == null)
@@ -86,7 +86,7 @@ namespace Bravarel.Profiler.EventSources
                         "dump-time",
                         this,
                         () => Profiler.Counters.DumpCollectionTimeMs)
-                    { DisplayName = $"Dump Time", DisplayUnits = "ms" };
+                    { DisplayName = "Dump Time", DisplayUnits = "ms" };
                 }
 
                 if (_profilerTraceCounter == null)
@@ -95,7 +95,7 @@ namespace Bravarel.Profiler.EventSources
                         "trace-count",
                         this,
                         () => Profiler.Counters.TraceCollectionCount)
-                    { DisplayName = $"Trace Count", DisplayRateTimeScale = new TimeSpan(0, 0, 1) };
+                    { DisplayName = "Trace Count", DisplayRateTimeScale = new TimeSpan(0, 0, 1) };
                 }
 
                 if (_profilerDumpCounter == null)
@@ -113,7 +113,7 @@ namespace Bravarel.Profiler.EventSources
                         "trace-size",
                         this,
                         () => Profiler.Counters.TraceSize)
-                    { DisplayName = $"Trace Size", DisplayUnits = "MB" };
+                    { DisplayName = "Trace Size", DisplayUnits = "MB" };
                 }
 
                 if (_profilerDumpSizeCounter == null)

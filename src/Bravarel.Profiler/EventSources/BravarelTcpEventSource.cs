@@ -147,12 +147,11 @@ namespace Bravarel.Profiler.EventSources
             {
                 string key;
 
-                System.Net.IPHostEntry? destinationHost = null;
                 try
                 {
                     // DnsHelper is called from the timer thread; it returns false quickly for
                     // addresses whose lookup failed before.
-                    if (DnsHelper.TryGetHostEntry(entry.RemoteEndPoint.Address, out destinationHost))
+                    if (DnsHelper.TryGetHostEntry(entry.RemoteEndPoint.Address, out var destinationHost))
                     {
                         key = $"{destinationHost.HostName}:{entry.RemoteEndPoint.Port}";
                     }

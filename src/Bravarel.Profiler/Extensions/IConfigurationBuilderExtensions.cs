@@ -34,8 +34,8 @@ namespace Bravarel.Profiler.Extensions
             // Reading Log runs the static initializers of both event sources; the TCP source's
             // constructor starts its one-second polling timer right here, before any configuration
             // checks.
-            var profilerEventSource = BravarelProfilerEventSource.Log;
-            var tcpEventSource = BravarelTcpEventSource.Log;
+            _ = BravarelProfilerEventSource.Log;
+            _ = BravarelTcpEventSource.Log;
 
             // This check comes after the event sources are touched, so a null configuration still
             // leaves the TCP timer running before the exception is thrown.

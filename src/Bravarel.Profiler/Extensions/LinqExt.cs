@@ -31,8 +31,8 @@ namespace Bravarel.Profiler.Extensions
                 (l, r) => new { l, r })
             .SelectMany(
                 o => o.r.DefaultIfEmpty(),
-                (l, r) => new { lft = l.l, rght = r })
-          .Select(o => result.Invoke(o.lft, o.rght));
+                (group, r) => new { Left = group.l, Right = r })
+          .Select(o => result.Invoke(o.Left, o.Right));
 
         /// <summary>
         /// Executes a left outer join on two sets of strings.
@@ -55,7 +55,7 @@ namespace Bravarel.Profiler.Extensions
 
             // Every left item appears once per equal right item, or once alone when unmatched, so
             // duplicates multiply: ["a","a"] joined with ["a","a"] gives four "a". The result is
-            // lft unless lft is null, in which case the matched right value is used.
+            // Left unless Left is null, in which case the matched right value is used.
             return left.GroupJoin(
                 right,
                 selector,
@@ -63,8 +63,8 @@ namespace Bravarel.Profiler.Extensions
                 (l, r) => new { l, r })
             .SelectMany(
                 o => o.r.DefaultIfEmpty(),
-                (l, r) => new { lft = l.l, rght = r })
-          .Select(anon => anon.lft ?? anon.rght);
+                (group, r) => new { Left = group.l, Right = r })
+          .Select(anon => anon.Left ?? anon.Right);
         }
     }
 }

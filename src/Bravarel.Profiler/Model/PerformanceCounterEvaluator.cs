@@ -10,7 +10,7 @@ namespace Bravarel.Profiler.Model
         public EventAction Action { get; set; } = null!;
 
         internal ConcurrentQueue<float> _valueQueue = null!;
-        private readonly int _queueDepth = 10;
+        private readonly int _queueDepth = DefaultQueueDepth;
 
         /// <summary>
         /// This divides by the number of queued values, at most the configured depth. With depth
@@ -18,7 +18,7 @@ namespace Bravarel.Profiler.Model
         /// </summary>
         public float Average => _valueQueue!.Count > 0 ? _valueQueue.Average() : 0;
 
-        public float Total => _valueQueue!.Count > 0 ? _valueQueue.Aggregate((seed, acc) => acc + seed) : 0f;
+        public float Total => _valueQueue!.Count > 0 ? _valueQueue.Aggregate((sum, value) => value + sum) : 0f;
 
         public int Order { get; set; }
 
@@ -60,7 +60,7 @@ namespace Bravarel.Profiler.Model
         /// <summary>
         /// Starts as null. SetExitCode allows exactly one assignment.
         /// </summary>
-        public int? ExitCode { get; private set; } = null!;
+        public int? ExitCode { get; private set; }
         public bool HasErrored => (ExitCode ?? 0) != 0;
 
 
@@ -86,8 +86,7 @@ namespace Bravarel.Profiler.Model
         {
             // Equals compares only Action, so the hash is Action's alone and stays the same as
             // values arrive.
-            var hash = Action!.GetHashCode();
-            return hash;
+            return Action.GetHashCode();
         }
 
         public void SetExitCode(int exitCode)

@@ -19,8 +19,7 @@ namespace Bravarel.Profiler.Model
         {
             // The colon matches the "Source:Counter" key format built in TryGetValue below.
             var keyPrefix = sourceName + ":";
-            var match = _performanceCounterLookups.Any(pce => pce.Key.StartsWith(keyPrefix));
-            return match;
+            return _performanceCounterLookups.Any(pce => pce.Key.StartsWith(keyPrefix));
         }
 
         public bool TryGetValue(EventAction eventAction, ref PerformanceCounterEvaluator? performanceCounterEvaluator)
@@ -54,7 +53,7 @@ namespace Bravarel.Profiler.Model
             // Folds every evaluator whose threshold is currently met into one request. Dump and
             // Trace are ORed together, each rule adds the providers and CLR events not held yet,
             // and the lowest Order decides TraceFileType and LastTriggerValue.
-            var aggregate = _performanceCounterLookups.Values
+            return _performanceCounterLookups.Values
                 .Where(pce => pce.ShouldCollect)
                 .Aggregate(new CollectionAggregate(), (result, pce) =>
                 {
@@ -100,8 +99,6 @@ namespace Bravarel.Profiler.Model
                     }
                     return result;
                 });
-
-            return aggregate;
         }
     }
 }

@@ -75,16 +75,16 @@ namespace Bravarel.Profiler.Model
                 // time since the previous change to the state being left.
                 if (_changeStart != null)
                 {
-                    var change = DateTime.UtcNow.Subtract(_changeStart!.Value!);
+                    var change = DateTime.UtcNow.Subtract(_changeStart.Value);
 
                     // Only the Times update is locked. Reading and setting the state and
                     // _changeStart are not.
                     lock (_profilerLock)
                     {
-                        if (Times!.TryGetValue(currentState!, out TimeSpan time))
+                        if (Times.TryGetValue(currentState, out TimeSpan time))
                         {
                             var timeValue = time.Add(change);
-                            Times![currentState!] = timeValue;
+                            Times[currentState] = timeValue;
                             _logger.LogDebug($"Adding {change.ToString()} to profiler state time {Enum.GetName(typeof(ProfilerState), currentState)}. Now {timeValue}.");
                         }
                     }

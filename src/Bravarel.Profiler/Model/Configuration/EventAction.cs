@@ -25,7 +25,7 @@ namespace Bravarel.Profiler.Model.Configuration
         /// <summary>
         /// Gets or sets the queue depth.
         /// </summary>
-        public int? QueueDepth { get; set; } = 10;
+        public int? QueueDepth { get; set; } = PerformanceCounterEvaluator.DefaultQueueDepth;
 
         /// <summary>
         /// Gets or sets the operator. Used for comparison against value.

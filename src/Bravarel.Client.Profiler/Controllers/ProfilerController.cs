@@ -35,12 +35,9 @@ namespace Bravarel.Client.Profiler.Controllers
         {
             // The key and secret travel in the JSON body of a POST request, under the names
             // "apiKey" and "clientSecret", so the secret never appears in the URL.
-            var traceConfigurationContainer =
-                await SendS<ProfilerConfiguration>(HttpMethod.Post, nameof(GetProfilerConfiguration),
+            return await SendS<ProfilerConfiguration>(HttpMethod.Post, nameof(GetProfilerConfiguration),
                                                         postBody: new { apiKey, clientSecret },
                                                         jwtToken: jwtToken);
-
-            return traceConfigurationContainer;
         }
 
         /// <summary>
@@ -48,26 +45,20 @@ namespace Bravarel.Client.Profiler.Controllers
         /// </summary>
         public async Task<StatisticsContainer<BootstrapConfiguration>?> GetConfiguration(string jwtToken, string applicationName, string environmentName)
         {
-            var traceConfigurationContainer =
-                await SendS<BootstrapConfiguration>(HttpMethod.Get, nameof(GetConfiguration),
+            return await SendS<BootstrapConfiguration>(HttpMethod.Get, nameof(GetConfiguration),
                                                         jwtToken: jwtToken,
                                                         queryStringValues: new QueryStringValue[] {                                                            
                                                             QueryStringValue.Create("applicationName", applicationName),
                                                             QueryStringValue.Create("environmentName", environmentName) });
-
-            return traceConfigurationContainer;
         }
 
         /// <summary>
         /// Registers the start of an upload and returns the trace file record wrapped in
         /// statistics.
         /// </summary>
-        public async Task<StatisticsContainer<Client.Model.Trace.TraceFile>?> StartUpload(StartTraceRequest beginTrace, string jwtToken)
+        public async Task<StatisticsContainer<Client.Model.Trace.TraceFile>?> StartUpload(StartTraceRequest startTraceRequest, string jwtToken)
         {
-            var traceFileContainer =
-                await SendS<Client.Model.Trace.TraceFile>(HttpMethod.Post, nameof(StartUpload), beginTrace, jwtToken);
-
-            return traceFileContainer;
+            return await SendS<Client.Model.Trace.TraceFile>(HttpMethod.Post, nameof(StartUpload), startTraceRequest, jwtToken);
         }
 
         /// <summary>
@@ -75,10 +66,7 @@ namespace Bravarel.Client.Profiler.Controllers
         /// </summary>
         public async Task<StatisticsContainer<Client.Model.Trace.TraceFile>?> EndUpload(Client.Profiler.Model.Profiler.EndTraceRequest endTraceRequest, string jwtToken)
         {
-            var traceFileContainer =
-                await SendS<Client.Model.Trace.TraceFile>(HttpMethod.Put, nameof(EndUpload), endTraceRequest, jwtToken: jwtToken);
-
-            return traceFileContainer;
+            return await SendS<Client.Model.Trace.TraceFile>(HttpMethod.Put, nameof(EndUpload), endTraceRequest, jwtToken: jwtToken);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Bravarel.Client.Profiler.Extensions
 
             // Options are bound from the "Performance:Client" section. A missing section yields
             // null, which is rejected below.
-            PerformanceClientOptions? performanceClientOptions = configuration.GetSection("Performance:Client").Get<PerformanceClientOptions>();
+            PerformanceClientOptions? performanceClientOptions = configuration.GetSection(PerformanceClientOptions.SectionName).Get<PerformanceClientOptions>();
 
             if(performanceClientOptions == null)
             {
@@ -75,14 +75,14 @@ namespace Bravarel.Client.Profiler.Extensions
             // made through it affects all callers.
             services.AddSingleton<Func<string, JsonSerializerSettings>>(sp => key => key switch
             {
-                "BravarelSerializerSettings" => clientJsonSerializerSettings,
+                ApiController.SerializerSettingsKey => clientJsonSerializerSettings,
                 _ => throw new ArgumentException($"Unknown key: {key}", nameof(key))
             });
 
             // The named client "SPEClient" takes its base address from the URL factory. The
             // callback runs each time the factory creates this client, so the warning is logged on
             // every creation.
-            services.AddHttpClient("SPEClient", (serviceProvider, client) =>
+            services.AddHttpClient(ApiController.HttpClientName, (serviceProvider, client) =>
             {
                 // Logging may not be registered; the null-conditional call then skips logging.
                 var logger = serviceProvider.GetService<ILogger<ProfilerClient>>();
@@ -95,7 +95,7 @@ namespace Bravarel.Client.Profiler.Extensions
             services.AddSingleton<LoginController>();
             services.AddSingleton<ProfilerController>();
             
-            services.Configure<JsonSerializerSettings>("BravarelSerializerSettings", options =>
+            services.Configure<JsonSerializerSettings>(ApiController.SerializerSettingsKey, options =>
             {
                 options.ContractResolver = new CamelCasePropertyNamesContractResolver();
                 options.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;

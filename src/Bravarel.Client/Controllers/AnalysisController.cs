@@ -26,7 +26,7 @@ namespace Bravarel.Client.Controllers
         public async Task<StatisticsContainer<Model.Analysis.TraceOwnershipChain>> OwnTrace(string jwtToken, string traceFileID)
         {
             // ToString on a string is a no-op, but it throws if traceFileID is null.
-            return await base.SendS<Model.Analysis.TraceOwnershipChain>(HttpMethod.Post, $"OwnTrace", traceFileID.ToString(), jwtToken);
+            return await base.SendS<Model.Analysis.TraceOwnershipChain>(HttpMethod.Post, "OwnTrace", traceFileID.ToString(), jwtToken);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Bravarel.Client.Controllers
         /// </summary>
         public async Task<StatisticsContainer<TraceAnalysis>> StartAnalysis(IStartTraceAnalysis startTrace, string jwtToken)
         {
-            return await base.SendS<Model.Analysis.TraceAnalysis>(HttpMethod.Post, $"StartAnalysis", startTrace, jwtToken);
+            return await base.SendS<Model.Analysis.TraceAnalysis>(HttpMethod.Post, "StartAnalysis", startTrace, jwtToken);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace Bravarel.Client.Controllers
         /// </summary>
         public async Task<StatisticsContainer<Model.Analysis.TraceAnalysis>> CompleteAnalysis(IEncryptedCompleteTraceAnalysis completeTraceAnalysis, string jwtToken)
         {
-            return await base.SendS<Model.Analysis.TraceAnalysis>(HttpMethod.Put, $"CompleteAnalysis", completeTraceAnalysis, jwtToken);
+            return await base.SendS<Model.Analysis.TraceAnalysis>(HttpMethod.Put, "CompleteAnalysis", completeTraceAnalysis, jwtToken);
         }
 
         /// <summary>
@@ -58,15 +58,15 @@ namespace Bravarel.Client.Controllers
         /// </summary>
         public async Task<StatisticsContainer<Model.Issues.Issue>> CreateCause(Model.Issues.Issue cause, string jwtToken)
         {
-            return await base.SendS<Model.Issues.Issue>(HttpMethod.Post, $"CreateCause", cause, jwtToken);
+            return await base.SendS<Model.Issues.Issue>(HttpMethod.Post, "CreateCause", cause, jwtToken);
         }
 
         /// <summary>
         /// Records a pull request for a trace.
         /// </summary>
-        public async Task<StatisticsContainer<Model.Issues.PullRequest>> CreatePullRequest(Model.Issues.PullRequest cause, string jwtToken)
+        public async Task<StatisticsContainer<Model.Issues.PullRequest>> CreatePullRequest(Model.Issues.PullRequest pullRequest, string jwtToken)
         {
-            return await base.SendS<Model.Issues.PullRequest>(HttpMethod.Post, $"CreatePullRequest", cause, jwtToken);
+            return await base.SendS<Model.Issues.PullRequest>(HttpMethod.Post, "CreatePullRequest", pullRequest, jwtToken);
         }
     }
 }

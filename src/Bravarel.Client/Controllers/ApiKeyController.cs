@@ -28,19 +28,19 @@ namespace Bravarel.Client.Controllers
         /// <param name="applicationName">The application name.</param>
         /// <param name="jwtToken">The JWT user token.</param>
         /// <returns></returns>
-        public async Task<Bravarel.Client.Model.PagedResult<Bravarel.Client.Model.Api.ApiKeyUI>> List(string jwtToken, int startPage, int pageSize, bool displayDeleted, string applicationName = null, string environmentName = null)
+        public async Task<PagedResult<ApiKeyUI>> List(string jwtToken, int startPage, int pageSize, bool displayDeleted, string applicationName = null, string environmentName = null)
         {
             // Null application or environment names still go in as query values; how the base
             // encodes them decides the filter.
-            Bravarel.Client.Model.PagedResult<Bravarel.Client.Model.Api.ApiKey> keys = await base.List<Bravarel.Client.Model.Api.ApiKey>(jwtToken, "List", QueryStringValue.Create("startPage", startPage), QueryStringValue.Create("pageSize", pageSize), QueryStringValue.Create("displayDeleted", displayDeleted), QueryStringValue.Create("applicationName", applicationName), QueryStringValue.Create("environmentName", environmentName));
+            PagedResult<ApiKey> keys = await base.List<ApiKey>(jwtToken, "List", QueryStringValue.Create("startPage", startPage), QueryStringValue.Create("pageSize", pageSize), QueryStringValue.Create("displayDeleted", displayDeleted), QueryStringValue.Create("applicationName", applicationName), QueryStringValue.Create("environmentName", environmentName));
             // Copies paging fields and projects each key to the UI model, leaving out everything
             // but names and secret.
-            var results = new Bravarel.Client.Model.PagedResult<Bravarel.Client.Model.Api.ApiKeyUI>();
+            var results = new PagedResult<ApiKeyUI>();
             results.CurrentPage = keys.CurrentPage;
             results.PageSize = keys.PageSize;
             results.FirstRowIndex = keys.FirstRowIndex;
             results.LastRowIndex = keys.LastRowIndex;
-            results.Results = keys.Results.Select(apiKey => new Bravarel.Client.Model.Api.ApiKeyUI()
+            results.Results = keys.Results.Select(apiKey => new ApiKeyUI()
             {
                 ApplicationName = apiKey.Application.Name,
                 EnvironmentName = apiKey.Environment.Name,
@@ -56,9 +56,9 @@ namespace Bravarel.Client.Controllers
         /// <param name="environmentName">The environmentName.</param>
         /// <param name="jwtToken">The JWT user token.</param>
         /// <returns></returns>
-        public async Task<StatisticsContainer<Bravarel.Client.Model.Api.ApiKey>> Get(string applicationName, string environmentName, string jwtToken)
+        public async Task<StatisticsContainer<ApiKey>> Get(string applicationName, string environmentName, string jwtToken)
         {
-            return await base.SendS<Bravarel.Client.Model.Api.ApiKey>(HttpMethod.Get, "Get", null, null, jwtToken, QueryStringValue.Create("applicationName", applicationName), QueryStringValue.Create("environmentName", environmentName));
+            return await base.SendS<ApiKey>(HttpMethod.Get, "Get", null, null, jwtToken, QueryStringValue.Create("applicationName", applicationName), QueryStringValue.Create("environmentName", environmentName));
         }
 
         /// <summary>
@@ -67,9 +67,9 @@ namespace Bravarel.Client.Controllers
         /// <param name="createApiKey">The model describing the key to create.</param>
         /// <param name="jwtToken">The JWT user token.</param>
         /// <returns></returns>
-        public async Task<StatisticsContainer<Bravarel.Client.Model.Api.ApiKey>> Create(Bravarel.Client.Model.Api.CreateAPIKey createApiKey, string jwtToken)
+        public async Task<StatisticsContainer<ApiKey>> Create(CreateAPIKey createApiKey, string jwtToken)
         {
-            return await base.SendS<Model.Api.ApiKey>(HttpMethod.Post, $"Create", createApiKey, jwtToken);
+            return await base.SendS<ApiKey>(HttpMethod.Post, "Create", createApiKey, jwtToken);
         }
 
         /// <summary>
@@ -79,10 +79,10 @@ namespace Bravarel.Client.Controllers
         /// <param name="environmentName">The environmentName.</param>
         /// <param name="jwtToken">The JWT user token.</param>
         /// <returns></returns>
-        public async Task<StatisticsContainer<Bravarel.Client.Model.Api.ApiKey>> Delete(string applicationName, string environmentName, string jwtToken)
+        public async Task<StatisticsContainer<ApiKey>> Delete(string applicationName, string environmentName, string jwtToken)
         {
             // Keys are found by application and environment names, not by an ID.
-            return await base.SendS<Bravarel.Client.Model.Api.ApiKey>(HttpMethod.Delete, $"Delete", null, null, jwtToken, QueryStringValue.Create("applicationName",applicationName), QueryStringValue.Create("environmentName", environmentName));
+            return await base.SendS<ApiKey>(HttpMethod.Delete, "Delete", null, null, jwtToken, QueryStringValue.Create("applicationName",applicationName), QueryStringValue.Create("environmentName", environmentName));
         }
     }
 }

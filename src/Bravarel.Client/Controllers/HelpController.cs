@@ -27,7 +27,7 @@ namespace Bravarel.Client.Controllers
         /// <summary>
         /// Sends an empty query-string array so that no filter values are added to the request.
         /// </summary>
-        public async Task<StatisticsContainer<ContactHelp>> GetAllHelp(string jwtTokn) =>
-            await GetAllS<ContactHelp>(jwtTokn, new QueryStringValue[0]);
+        public async Task<StatisticsContainer<ContactHelp>> GetAllHelp(string jwtToken) =>
+            await GetAllS<ContactHelp>(jwtToken, new QueryStringValue[0]);
     }
 }

@@ -62,7 +62,7 @@ namespace Bravarel.Client.Controllers
 
             // A null or empty owner is left out of the query rather than sent as an empty value.
             if (!string.IsNullOrEmpty(ownerID))
-                queryStrings.Add(QueryStringValue.Create("ownerID", ownerID.ToString()));
+                queryStrings.Add(QueryStringValue.Create("ownerID", ownerID));
 
             // Each status is sent as its own repeated "fileStatus" value using the enum member
             // name, for example fileStatus=A&fileStatus=B. This differs from OwnersList, which
@@ -97,13 +97,11 @@ namespace Bravarel.Client.Controllers
         {
             // Both the ID and the status travel in the query string. traceID.ToString() throws on a
             // null traceID.
-            StatisticsContainer<TraceFile> container = await base.GetResponseS<TraceFile>(
+            return await base.GetResponseS<TraceFile>(
                 nameof(UpdateTraceStatus),
                 jwtToken,
                 QueryStringValue.Create("traceID", traceID.ToString()),
                 new QueryStringValue() { Name = "traceFileStatus", Value = traceFileStatus.ToString() });
-
-            return container;
         }
 
         /// <summary>
@@ -141,10 +139,8 @@ namespace Bravarel.Client.Controllers
         {
             // The trace IDs are sent as the PUT body, and the boolean reply is wrapped with
             // statistics.
-            StatisticsContainer<Boolean> result = await
+            return await
                 SendS<bool>(HttpMethod.Put, "SetDownloadedStatus", traceIDs, jwtToken);
-
-            return result;
         }
 
         /// <summary>
@@ -185,10 +181,8 @@ namespace Bravarel.Client.Controllers
             SetClosedStatus(string jwtToken, IEnumerable<string> traceIDs)
         {
             // A PUT with the IDs in the body, following the same shape as SetDownloadedStatus.
-            StatisticsContainer<Boolean> result = await
+            return await
                 SendS<bool>(HttpMethod.Put, "SetClosedStatus", traceIDs, jwtToken);
-
-            return result;
         }
 
         /// <summary>
@@ -204,14 +198,12 @@ namespace Bravarel.Client.Controllers
             if (string.IsNullOrWhiteSpace(traceID))
                 throw new ArgumentException($"'{nameof(traceID)}' cannot be null or whitespace.", nameof(traceID));
 
-            StatisticsContainer<TraceFile> result = await
+            return await
                 SendS<TraceFile>(
                     HttpMethod.Put,
                     "TakeOwnership",
                     jwtToken: jwtToken,
                     queryStringValues: QueryStringValue.Create("traceID", traceID));
-
-            return result;
         }
 
         /// <summary>
@@ -232,7 +224,7 @@ namespace Bravarel.Client.Controllers
             };
 
             if (!string.IsNullOrEmpty(ownerPrefix))
-                queryStrings.Add(QueryStringValue.Create("ownerPrefix", ownerPrefix.ToString()));
+                queryStrings.Add(QueryStringValue.Create("ownerPrefix", ownerPrefix));
 
             // Unlike List, the statuses are joined into one comma-separated value, for example
             // traceFileStatus=A,B.

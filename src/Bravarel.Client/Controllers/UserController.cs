@@ -43,17 +43,17 @@ namespace Bravarel.Client.Controllers
             // missing field or a name that IdentityTypes does not define makes Enum.Parse throw,
             // so the default case below is reached only by a defined value that has no profile
             // class.
-            var identityTypeType = Enum.Parse<IdentityTypes>((string) jObjectUser["identityTypeEnum"]);
+            var identityType = Enum.Parse<IdentityTypes>((string) jObjectUser["identityTypeEnum"]);
             // Only Developer, User, Analyst and Sales are mapped; adding a value to IdentityTypes
             // needs a matching case here and in GetMyUser, or those users end in the
             // ArgumentException.
-            switch (identityTypeType)
+            switch (identityType)
             {
-                case IdentityTypes.Developer: return new StatisticsContainer<object>((Statistics) response.Statistics, JsonConvert.DeserializeObject<DeveloperIdentity>(response.Entity));
-                case IdentityTypes.User: return new StatisticsContainer<object>((Statistics) response.Statistics, JsonConvert.DeserializeObject<UserIdentity>(response.Entity));
-                case IdentityTypes.Analyst: return new StatisticsContainer<object>((Statistics) response.Statistics, JsonConvert.DeserializeObject<AnalystIdentity>(response.Entity));
-                case IdentityTypes.Sales: return new StatisticsContainer<object>((Statistics) response.Statistics, JsonConvert.DeserializeObject<SalesIdentity>(response.Entity));
-                default: throw new ArgumentException($"Unknown identity type: {identityTypeType}");
+                case IdentityTypes.Developer: return new StatisticsContainer<object>(response.Statistics, JsonConvert.DeserializeObject<DeveloperIdentity>(response.Entity));
+                case IdentityTypes.User: return new StatisticsContainer<object>(response.Statistics, JsonConvert.DeserializeObject<UserIdentity>(response.Entity));
+                case IdentityTypes.Analyst: return new StatisticsContainer<object>(response.Statistics, JsonConvert.DeserializeObject<AnalystIdentity>(response.Entity));
+                case IdentityTypes.Sales: return new StatisticsContainer<object>(response.Statistics, JsonConvert.DeserializeObject<SalesIdentity>(response.Entity));
+                default: throw new ArgumentException($"Unknown identity type: {identityType}");
             }
         }
 
@@ -71,14 +71,14 @@ namespace Bravarel.Client.Controllers
             var response = await GetResponseS<dynamic>(nameof(GetMyUser), jwtToken);
 
             var jObjectUser = JObject.Parse(response.Entity);
-            var identityTypeType = Enum.Parse<IdentityTypes>((string) jObjectUser["identityTypeEnum"]);
-            switch (identityTypeType)
+            var identityType = Enum.Parse<IdentityTypes>((string) jObjectUser["identityTypeEnum"]);
+            switch (identityType)
             {
-                case IdentityTypes.Developer: return new StatisticsContainer<object>((Statistics) response.Statistics, JsonConvert.DeserializeObject<DeveloperIdentity>(response.Entity));
-                case IdentityTypes.User: return new StatisticsContainer<object>((Statistics) response.Statistics, JsonConvert.DeserializeObject<UserIdentity>(response.Entity));
-                case IdentityTypes.Analyst: return new StatisticsContainer<object>((Statistics) response.Statistics, JsonConvert.DeserializeObject<AnalystIdentity>(response.Entity));
-                case IdentityTypes.Sales: return new StatisticsContainer<object>((Statistics) response.Statistics, JsonConvert.DeserializeObject<SalesIdentity>(response.Entity));
-                default: throw new ArgumentException($"Unknown identity type: {identityTypeType}");
+                case IdentityTypes.Developer: return new StatisticsContainer<object>(response.Statistics, JsonConvert.DeserializeObject<DeveloperIdentity>(response.Entity));
+                case IdentityTypes.User: return new StatisticsContainer<object>(response.Statistics, JsonConvert.DeserializeObject<UserIdentity>(response.Entity));
+                case IdentityTypes.Analyst: return new StatisticsContainer<object>(response.Statistics, JsonConvert.DeserializeObject<AnalystIdentity>(response.Entity));
+                case IdentityTypes.Sales: return new StatisticsContainer<object>(response.Statistics, JsonConvert.DeserializeObject<SalesIdentity>(response.Entity));
+                default: throw new ArgumentException($"Unknown identity type: {identityType}");
             }
         }
 
@@ -105,9 +105,9 @@ namespace Bravarel.Client.Controllers
         /// <summary>
         /// This is a GET that still carries a request body through the content argument.
         /// </summary>
-        public async Task<StatisticsContainer<GetContactVerificationResponseModel>> GetContactSettings(GetContactVerificationRequestModel getContactConfirmationRequest, string jwtToken)
+        public async Task<StatisticsContainer<GetContactVerificationResponseModel>> GetContactSettings(GetContactVerificationRequestModel getContactVerificationRequest, string jwtToken)
         {
-            return await SendS<GetContactVerificationResponseModel>(HttpMethod.Get, nameof(GetContactSettings), content: getContactConfirmationRequest, jwtToken: jwtToken);
+            return await SendS<GetContactVerificationResponseModel>(HttpMethod.Get, nameof(GetContactSettings), content: getContactVerificationRequest, jwtToken: jwtToken);
         }
 
         /// <summary>
@@ -131,14 +131,14 @@ namespace Bravarel.Client.Controllers
             return await SendS<int>(HttpMethod.Put, nameof(Delete), content: identity, jwtToken: jwtToken, queryStrings: new [] { QueryStringValue.Create(nameof(identityType), Enum.GetName(typeof(IdentityTypes), identityType)), QueryStringValue.Create(nameof(hardDelete), hardDelete) });
         }
 
-        public async Task<StatisticsContainer<UpdateContactSettingsResponseModel>> UpdateContactSettings(UpdateContactSettingsRequestModel emailValidationCodeRequest, string jwtToken)
+        public async Task<StatisticsContainer<UpdateContactSettingsResponseModel>> UpdateContactSettings(UpdateContactSettingsRequestModel updateContactSettingsModel, string jwtToken)
         {
-            return await SendS<UpdateContactSettingsResponseModel>(HttpMethod.Put, nameof(UpdateContactSettings), content: emailValidationCodeRequest, jwtToken: jwtToken);
+            return await SendS<UpdateContactSettingsResponseModel>(HttpMethod.Put, nameof(UpdateContactSettings), content: updateContactSettingsModel, jwtToken: jwtToken);
         }
 
-        public async Task<StatisticsContainer<UpdateAccountDetailsResponseModel>> UpdateAccountDetails(UpdateAccountDetailsRequestModel updateAcountDetails, string jwtToken)
+        public async Task<StatisticsContainer<UpdateAccountDetailsResponseModel>> UpdateAccountDetails(UpdateAccountDetailsRequestModel updateAccountDetails, string jwtToken)
         {
-            return await SendS<UpdateAccountDetailsResponseModel>(HttpMethod.Put, nameof(UpdateAccountDetails), content: updateAcountDetails, jwtToken: jwtToken);
+            return await SendS<UpdateAccountDetailsResponseModel>(HttpMethod.Put, nameof(UpdateAccountDetails), content: updateAccountDetails, jwtToken: jwtToken);
         }
 
         public async Task<StatisticsContainer<bool>> VerifyAccountDetails(VerifyAccountDetailsModel verifyAccountDetailsModel, string jwtToken)
@@ -190,8 +190,7 @@ namespace Bravarel.Client.Controllers
         /// </summary>
         public async Task<StatisticsContainer<LoginResponseModel>> Impersonate(string customerName, string jwtToken)
         {
-            var response = await SendS<LoginResponseModel>(HttpMethod.Put, nameof(Impersonate), jwtToken: jwtToken, queryStrings: QueryStringValue.Create(nameof(customerName), customerName));
-            return response;
+            return await SendS<LoginResponseModel>(HttpMethod.Put, nameof(Impersonate), jwtToken: jwtToken, queryStrings: QueryStringValue.Create(nameof(customerName), customerName));
         }
 
         /// <summary>
@@ -199,8 +198,7 @@ namespace Bravarel.Client.Controllers
         /// </summary>
         public async Task<StatisticsContainer<LoginResponseModel>> Unimpersonate(string jwtToken)
         {
-            var response = await SendS<LoginResponseModel>(HttpMethod.Put, nameof(Unimpersonate), content: null, jwtToken: jwtToken);
-            return response;
+            return await SendS<LoginResponseModel>(HttpMethod.Put, nameof(Unimpersonate), content: null, jwtToken: jwtToken);
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace Bravarel.Data.Analysis
     /// One analyst's analysis of one trace in one phase, with created and deleted audit fields for
     /// soft deletion.
     /// </summary>
-    public class TraceAnalysis : IEntityID, IStartTraceAnalysis, ITraceFile, ICreated, ICreatedBy, ICreatedDate, IDeleted, IDeletedBy, IDeletedDate
+    public class TraceAnalysis : IEntityID, IStartTraceAnalysis, ICreated, ICreatedBy, ICreatedDate, IDeleted, IDeletedBy, IDeletedDate
     {
         public Bravarel.Client.Model.Trace.TraceFile TraceFile { get; set; }
 

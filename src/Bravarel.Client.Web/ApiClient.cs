@@ -53,7 +53,7 @@ public class ApiClient
         RoleController role,
         CardController card,
         CalculationController calculation,
-        CouponController couponController,
+        CouponController coupon,
         InvoiceController invoice,
         PaymentIntentController payment,
         PaymentMethodController paymentMethod,
@@ -85,7 +85,7 @@ public class ApiClient
         Traces = traces;
         // The billing controllers are exposed only through Stripe; BillingPortal has no top-level
         // field.
-        Stripe = new StripeApis(billingPortal, card, calculation, couponController, invoice, payment, paymentMethod, plan, prices, product, subscription);
+        Stripe = new StripeApis(billingPortal, card, calculation, coupon, invoice, payment, paymentMethod, plan, prices, product, subscription);
     }
 
     /// <summary>
@@ -113,7 +113,7 @@ public class ApiClient
             BillingPortalController billingPortal,
             CardController card,
             CalculationController calculation,
-            CouponController couponController,
+            CouponController coupon,
             InvoiceController invoice,
             PaymentIntentController payment,
             PaymentMethodController paymentMethod,
@@ -125,7 +125,7 @@ public class ApiClient
             BillingPortal = billingPortal;
             Card = card;
             Calculation = calculation;
-            Coupon = couponController;
+            Coupon = coupon;
             Invoice = invoice;
             Payment = payment;
             PaymentMethod = paymentMethod;

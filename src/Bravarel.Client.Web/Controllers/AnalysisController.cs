@@ -57,6 +57,6 @@ public class AnalysisController : Client.Controllers.AnalysisController
     public Task<StatisticsContainer<Issue>> CreateCause(Issue cause)
         => CreateCause(cause, httpJwtToken);
     
-    public Task<StatisticsContainer<PullRequest>> CreatePullRequest(PullRequest cause)
-        => CreatePullRequest(cause, httpJwtToken);
+    public Task<StatisticsContainer<PullRequest>> CreatePullRequest(PullRequest pullRequest)
+        => CreatePullRequest(pullRequest, httpJwtToken);
 }

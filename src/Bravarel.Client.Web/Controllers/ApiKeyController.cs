@@ -39,9 +39,7 @@ public class ApiKeyController : Client.Controllers.ApiKeyController
     /// </summary>
     public async Task<PagedResult<ApiKeyUI>> List(int startPage, int pageSize, bool displayDeleted, string? applicationID = null, string? environmentID = null)
     {
-        var keys = await List(httpJwtToken, startPage, pageSize, displayDeleted, applicationID, environmentID);
-        
-        return keys;
+        return await List(httpJwtToken, startPage, pageSize, displayDeleted, applicationID, environmentID);
     }
 
     public Task<StatisticsContainer<ApiKey>> Get(string applicationName, string environmentName)

@@ -36,9 +36,7 @@ public class ApplicationController : Client.Controllers.ApplicationController
 
     public async Task<StatisticsContainer<Application>> Get(string id)
     {
-        var response = await GetS(httpJwtToken, id);
-
-        return response;
+        return await GetS(httpJwtToken, id);
     }
 
     public Task<StatisticsContainer<Application>> Create(Application createEntity)

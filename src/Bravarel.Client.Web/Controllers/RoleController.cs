@@ -34,8 +34,8 @@ namespace Bravarel.Client.Web.Controllers
         {
             // Called with an empty path, so the base endpoint is used as it stands.
             var response = await this.GetResponse<PagedResult<ApplicationRole>>(string.Empty);
-            // GetResponse returns a tuple. Only its second item, the paged roles, is returned.
-            return response.Item2;
+            // GetResponse returns a tuple. Only its entity, the paged roles, is returned.
+            return response.entity;
         }
     }
 }

@@ -74,8 +74,8 @@ namespace Bravarel.Client.Web.Controllers
         public new Task<StatisticsContainer<EmailValidationCodeResponseModel>> SetEmailValidationCode(string email)
             => SetEmailValidationCode(email, httpJwtToken);
         
-        public new Task<StatisticsContainer<GetContactVerificationResponseModel>> GetContactSettings(GetContactVerificationRequestModel getContactConfirmationRequest)
-            => GetContactSettings(getContactConfirmationRequest, httpJwtToken);
+        public new Task<StatisticsContainer<GetContactVerificationResponseModel>> GetContactSettings(GetContactVerificationRequestModel getContactVerificationRequest)
+            => GetContactSettings(getContactVerificationRequest, httpJwtToken);
 
 
         /// <summary>
@@ -94,8 +94,8 @@ namespace Bravarel.Client.Web.Controllers
         public new Task<StatisticsContainer<UpdateContactSettingsResponseModel>> UpdateContactSettings(UpdateContactSettingsRequestModel updateContactSettingsModel)
             => UpdateContactSettings(updateContactSettingsModel, httpJwtToken);
 
-        public new Task<StatisticsContainer<UpdateAccountDetailsResponseModel>> UpdateAccountDetails(UpdateAccountDetailsRequestModel updateAcountDetails)
-            => UpdateAccountDetails(updateAcountDetails, httpJwtToken);
+        public new Task<StatisticsContainer<UpdateAccountDetailsResponseModel>> UpdateAccountDetails(UpdateAccountDetailsRequestModel updateAccountDetails)
+            => UpdateAccountDetails(updateAccountDetails, httpJwtToken);
 
         public new Task<StatisticsContainer<bool>> VerifyAccountDetails(VerifyAccountDetailsModel verifyAccountDetailsModel)
             => VerifyAccountDetails(verifyAccountDetailsModel, httpJwtToken);

@@ -65,7 +65,7 @@ public static class DependencyInjectionExtensions
         {
             // The base address is read from UrlFactory each time a client is configured, so it
             // follows the registered options.
-            services.AddHttpClient("SPEClient", (serviceProvider, client) =>
+            services.AddHttpClient(Bravarel.Client.Controllers.ApiController.HttpClientName, (serviceProvider, client) =>
             {
                 var urlFactory = serviceProvider.GetRequiredService<UrlFactory>();
 

@@ -61,31 +61,31 @@ namespace Bravarel.Client.Web.Controllers.PaymentBase
             // Only filters with a value are collected, so an unset argument leaves its key out of
             // the query string rather than sending it empty. With no filters at all this matches
             // the plain List overload.
-            var qsvs = new List<QueryStringValue>();
+            var queryStringValues = new List<QueryStringValue>();
             if (collectionMethod != null)
-                qsvs.Add(QueryStringValue.Create(nameof(collectionMethod), collectionMethod));
+                queryStringValues.Add(QueryStringValue.Create(nameof(collectionMethod), collectionMethod));
             if (customerId != null)
-                qsvs.Add(QueryStringValue.Create(nameof(customerId), customerId));
+                queryStringValues.Add(QueryStringValue.Create(nameof(customerId), customerId));
             if (status != null)
-                qsvs.Add(QueryStringValue.Create(nameof(status), status));
+                queryStringValues.Add(QueryStringValue.Create(nameof(status), status));
             if (subscription != null)
-                qsvs.Add(QueryStringValue.Create(nameof(subscription), subscription));
+                queryStringValues.Add(QueryStringValue.Create(nameof(subscription), subscription));
             // Date filters are sent only when set. Each value goes as text from ToString on the
             // nullable DateTime, so its layout follows the current culture.
-            if (dueDateExact != null && dueDateExact.ToString() is string ddeStr)
-                qsvs.Add(QueryStringValue.Create(nameof(dueDateExact), ddeStr));
-            if (greaterThan != null && greaterThan.ToString() is string gtStr)
-                qsvs.Add(QueryStringValue.Create(nameof(greaterThan), gtStr));
-            if (greaterThanOrEqual != null && greaterThanOrEqual.ToString() is string gteStr)
-                qsvs.Add(QueryStringValue.Create(nameof(greaterThanOrEqual), gteStr));
-            if (lessThan != null && lessThan.ToString() is string ltStr)
-                qsvs.Add(QueryStringValue.Create(nameof(lessThan), ltStr));
-            if (lessThanOrEqual != null && lessThanOrEqual.ToString() is string lteStr)
-                qsvs.Add(QueryStringValue.Create(nameof(lessThanOrEqual), lteStr));
+            if (dueDateExact != null)
+                queryStringValues.Add(QueryStringValue.Create(nameof(dueDateExact), dueDateExact.ToString()));
+            if (greaterThan != null)
+                queryStringValues.Add(QueryStringValue.Create(nameof(greaterThan), greaterThan.ToString()));
+            if (greaterThanOrEqual != null)
+                queryStringValues.Add(QueryStringValue.Create(nameof(greaterThanOrEqual), greaterThanOrEqual.ToString()));
+            if (lessThan != null)
+                queryStringValues.Add(QueryStringValue.Create(nameof(lessThan), lessThan.ToString()));
+            if (lessThanOrEqual != null)
+                queryStringValues.Add(QueryStringValue.Create(nameof(lessThanOrEqual), lessThanOrEqual.ToString()));
 
             // The collected filters go to ListStripe in the order they were added: the string
             // filters first, then the dates.
-            return this.ListStripe<Invoice>(jwtToken, qsvs.ToArray());
+            return this.ListStripe<Invoice>(jwtToken, queryStringValues.ToArray());
         }
 
         public async Task<Invoice> Create(Invoice model, string jwtToken)
@@ -110,9 +110,9 @@ namespace Bravarel.Client.Web.Controllers.PaymentBase
             var (response, entity) = await Send<Invoice>(HttpMethod.Delete, "Delete", reason, jwtToken, QueryStringValue.Create("id", id));
             return entity;
         }
-        public async Task<Invoice> Upcoming(string jwtToken, string id, string reason)
+        public async Task<Invoice> Upcoming(string jwtToken, string customerId, string reason)
         {
-            var (response, entity) = await Send<Invoice>(HttpMethod.Get, nameof(Upcoming), null, jwtToken, QueryStringValue.Create("id", id));
+            var (response, entity) = await Send<Invoice>(HttpMethod.Get, nameof(Upcoming), null, jwtToken, QueryStringValue.Create("id", customerId));
             return entity;
         }
     }
